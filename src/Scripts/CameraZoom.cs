@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CameraZoom : MonoBehaviour
+{
+		public float zoomSize = 4;
+
+		public void Collided ()
+		{				
+		}
+}
