@@ -1,0 +1,5 @@
+// Indexes into PlayerManager.skinDetails[id]
+public enum CharacterInfo {
+    NAME = 0,
+    RANK = 1
+}
