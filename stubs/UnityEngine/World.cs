@@ -54,8 +54,13 @@ namespace UnityEngine
 		// Lifecycle
 		internal static void Added(Component c)
 		{
-			if (loadingScene || !(c is MonoBehaviour m) || !c.owner.activeInHierarchy) return;
-			Wake(m);
+			if (loadingScene || !c.owner.activeInHierarchy) return;
+			if (c is MonoBehaviour m) Wake(m); else Enabled(c);
+		}
+		// A particle system set to play on awake starts whenever its object becomes active.
+		static void Enabled(Component c)
+		{
+			if (c is ParticleSystem p && p.playOnAwake) { p.time = 0; p.Play(); }
 		}
 		static void Wake(MonoBehaviour m)
 		{
@@ -70,7 +75,7 @@ namespace UnityEngine
 				if (o != g && !o.isActive) continue;
 				foreach (Component c in o.components.ToArray())
 				{
-					if (!(c is MonoBehaviour m)) continue;
+					if (!(c is MonoBehaviour m)) { if (nowActive) Enabled(c); continue; }
 					if (nowActive) Wake(m);
 					else if (m.enabled && m.awoken) Send(m, "OnDisable");
 				}
@@ -88,7 +93,8 @@ namespace UnityEngine
 			foreach (GameObject g in made.ToList())
 				if (g.activeInHierarchy)
 					foreach (Component c in g.components.ToArray())
-						if (c is MonoBehaviour m && !m.awoken) Wake(m);
+						if (c is MonoBehaviour m) { if (!m.awoken) Wake(m); }
+						else Enabled(c);
 		}
 
 		static IEnumerable<MonoBehaviour> Running() => objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy)

@@ -1,0 +1,332 @@
+// The host's part for one stage: what Unity's editor would have saved in the scene "Stage1" and in
+// the prefabs its start loads, built in code (art is blank), plus the animation-clip events the run
+// needs. The game's own scripts do everything else.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityHost;
+using UnityStandardAssets.ImageEffects;
+
+public static class Stage1
+{
+	public const float SpikeX = 24f, CheckpointX = 12f, PortalX = 40f;
+	static int groundLayer, playerLayer;
+
+	/// <summary>Registers the scene "Stage1", the prefabs it loads and its clip events.</summary>
+	public static void Register()
+	{
+		groundLayer = LayerMask.NameToLayer("Ground");
+		playerLayer = LayerMask.NameToLayer("Player");
+		Host.RegisterScene("Stage1", BuildScene);
+		RegisterPrefabs();
+		RegisterClipEvents();
+		foreach (string sound in Sounds) Host.RegisterAsset("Audio/" + sound, () => new AudioClip { name = sound });
+	}
+
+	// The game's sounds, as blank clips under Resources/Audio
+	public static readonly string[] Sounds = {
+		"Claim Gift", "IAP_Open", "Menu Back", "New Character", "Open Stage Tap", "Quest Done", "Quests", "Reward", "Scene Change Tap",
+		"Small Tap", "Won Bonus", "cannon", "checkpoint", "coincollect", "death0", "death1", "death2", "easy loop 1", "easy loop 2",
+		"easy loop 3", "fall block", "footstep", "gift", "gravity_down", "hang", "hard loop 1", "hard loop 2", "hard loop 3", "hard loop 4",
+		"hardcore loop 1", "hardcore loop 2", "hardcore loop 3", "hardcore loop 4", "intro", "intro track", "jackpot", "key", "laser",
+		"laser_hit", "losetempo", "medium loop 1", "medium loop 2", "medium loop 3", "medium loop 4", "menu loop", "night vision",
+		"open slot", "opendoor", "pole", "portal", "rev", "reverse", "shutdown", "slide", "spawn", "swoosh", "tick", "vexation loop",
+		"wallgrab", "win", "win2" };
+
+	// Helpers: a named object under a parent, at a local position, with components
+	public static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, params Type[] components)
+	{
+		GameObject g = new GameObject(name, components);
+		if (parent != null) g.transform.SetParent(parent, false);
+		g.transform.localPosition = new Vector3(x, y, 0);
+		return g;
+	}
+	public static GameObject UI(string name, Transform parent, params Type[] components)
+	{
+		Type[] all = new Type[components.Length + 1];
+		all[0] = typeof(RectTransform);
+		components.CopyTo(all, 1);
+		return Obj(name, parent, 0, 0, all);
+	}
+	public static Text Label(string name, Transform parent, string text = "") { Text t = UI(name, parent, typeof(Text)).GetComponent<Text>(); t.text = text; return t; }
+	public static BoxCollider2D Box(GameObject g, float w, float h, bool trigger = true, float offsetY = 0)
+	{
+		BoxCollider2D b = g.AddComponent<BoxCollider2D>();
+		b.size = new Vector2(w, h); b.isTrigger = trigger; b.offset = new Vector2(0, offsetY);
+		return b;
+	}
+	public static Sprite[] Blanks(int count) { Sprite[] s = new Sprite[count]; for (int i = 0; i < count; i++) s[i] = new Sprite(); return s; }
+
+	static void BuildScene()
+	{
+		new GameObject("Audio Manager", typeof(AudioManager));
+		new GameObject("Swipe Tracker", typeof(SwipeTracker));
+		GameObject swipe = new GameObject("Swipe Display", typeof(LineRenderer), typeof(SwipeDisplay));
+
+		GameObject cam = Obj("Main Camera", null, 3, 1, typeof(Camera), typeof(TrackingCamera), typeof(BloomOptimized), typeof(Animator));
+		cam.tag = "MainCamera";
+		cam.transform.position = new Vector3(3, 1, -10);
+		Obj("Gradient", cam.transform, 0, 0, typeof(SpriteRenderer)).transform.localPosition = new Vector3(0, 0, 20);
+
+		BuildCanvas(out GameObject transition);
+
+		GameObject level = new GameObject("LevelManager");
+		LevelManager lm = level.AddComponent<LevelManager>();
+		lm.windowCallDelay = 0;
+		lm.transition = transition;
+
+		GameObject stage = Obj("Stage", null);
+		BuildCourse(stage.transform);
+		Player player = BuildPlayer(stage.transform, 0, 1);
+		cam.GetComponent<TrackingCamera>().target = player.transform;
+	}
+
+	static void BuildCanvas(out GameObject transition)
+	{
+		GameObject canvas = UI("Canvas", null, typeof(Canvas), typeof(Animator));
+		Transform c = canvas.transform;
+		Color panel = new Color(0.2f, 0.6f, 1f);
+
+		GameObject coins = UI("Coins", c, typeof(Image));
+		coins.GetComponent<Image>().color = panel;
+		UI("Icon", coins.transform, typeof(Image));
+		Label("Coins Text", coins.transform, "0");
+		GameObject deaths = UI("Deaths", c, typeof(Image));
+		deaths.GetComponent<Image>().color = panel;
+		UI("Icon", deaths.transform, typeof(Image));
+		Label("Deaths Text", deaths.transform, "0");
+		UI("Small Pause Button", c, typeof(Image));
+		UI("Small Retry Button", c, typeof(Image));
+
+		GameObject paused = UI("Paused", c);
+		GameObject buttons = UI("Paused Buttons", paused.transform);
+		for (int i = 0; i < 3; i++) UI("Button " + i, buttons.transform, typeof(Image));
+		Label("Title", UI("Paused", paused.transform).transform, "Paused").gameObject.AddComponent<Shadow>();
+
+		foreach (string popUp in new[] { "Retry Pop Up", "Skip Pop Up" })
+		{
+			GameObject p = UI(popUp, c, typeof(Image));
+			UI("Close Button", p.transform, typeof(Image));
+			Label("Text", p.transform);
+			Label("Confirm", p.transform);
+			UI("Badge Icon", p.transform, typeof(Image));
+			Label("Badge Amount", p.transform);
+		}
+
+		BuildStageWindow(c);
+
+		transition = UI("Transition", c, typeof(Animator), typeof(SceneSwitcher));
+		for (int i = 0; i < 3; i++) UI("Wipe " + i, transition.transform, typeof(Image));
+		UI("Loading", transition.transform, typeof(CanvasGroup));
+		transition.SetActive(false);
+	}
+
+	static void BuildStageWindow(Transform canvas)
+	{
+		GameObject window = UI("Stage Window", canvas, typeof(Image), typeof(Animator));
+		Transform w = window.transform;
+		Label("Name", w, "Stage 1");
+		Label("How to", w);
+		UI("Coin Icon", w, typeof(Image));
+		StageWindow sw = window.AddComponent<StageWindow>();
+		sw.goals = new Text[3];
+		sw.checks = new GameObject[3];
+		sw.skulls = new Image[5];
+		sw.skullColours = new Color[6];
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject star = UI("Star" + (i + 1), w, typeof(Image), typeof(Animator));
+			UI("Star", star.transform, typeof(Image));
+			sw.goals[i] = Label("Goal", star.transform);
+			UI("Glow", star.transform, typeof(Image));
+			sw.checks[i] = UI("Tick" + (i + 1), w, typeof(Image));
+		}
+		for (int i = 0; i < sw.skulls.Length; i++) sw.skulls[i] = UI("Skull" + i, w, typeof(Image)).GetComponent<Image>();
+		sw.deaths = Label("Deaths", w);
+		sw.coins = Label("Coins", w);
+		foreach (string b in new[] { "Play Button", "Retry Button", "Menu Button" }) UI(b, w, typeof(Image));
+	}
+
+	// A course along the ground: coins, a start checkpoint, a checkpoint, a spike and the portal.
+	static void BuildCourse(Transform stage)
+	{
+		Floor(stage, -6, 60);
+
+		GameObject start = Checkpoint(stage, "Start Checkpoint", 1, 0);
+		start.tag = "Untagged";
+		GameObject cp = Checkpoint(stage, "Checkpoint", CheckpointX, 1);
+		cp.tag = "Checkpoint";
+
+		for (int i = 0; i < 16; i++) Coin(stage, 3 + i * 0.75f, 0.6f);
+		for (int i = 0; i < 16; i++) Coin(stage, 14 + i * 0.5f, 0.6f);
+
+		GameObject spike = Obj("Spike", stage, SpikeX, 0.25f, typeof(SpriteRenderer));
+		Box(spike, 0.8f, 0.5f);
+
+		GameObject portal = Obj("Portal", stage, PortalX, 1, typeof(SpriteRenderer), typeof(Animator), typeof(Portal));
+		Box(portal, 1, 2);
+		Obj("Portal Glow", portal.transform).SetActive(false);
+	}
+
+	// A floor block: its surface at y = 0; the game reads the colliders by name
+	static void Floor(Transform stage, float from, float to)
+	{
+		GameObject block = Obj("Block", stage, (from + to) / 2, 0, typeof(SpriteRenderer));
+		float width = to - from;
+		GameObject top = Obj("Top", block.transform);
+		Box(top, width, 0.55f, false, -0.225f);
+		GameObject left = Obj("Left", block.transform, -width / 2, -1);
+		Box(left, 0.1f, 1.8f, false);
+		GameObject right = Obj("Right", block.transform, width / 2, -1);
+		Box(right, 0.1f, 1.8f, false);
+		GameObject bottom = Obj("Base", block.transform, 0, -2);
+		Box(bottom, width, 0.1f, false);
+		foreach (Transform t in block.transform) t.gameObject.layer = groundLayer;
+	}
+
+	static GameObject Checkpoint(Transform stage, string name, float x, int index)
+	{
+		GameObject g = Obj(name, stage, x, 1, typeof(SpriteRenderer));
+		Box(g, 0.5f, 2);
+		Obj("Glow", g.transform).SetActive(false);
+		Obj("Text", g.transform, 0, 1.5f, typeof(SpriteRenderer), typeof(Animator));
+		Checkpoint c = g.AddComponent<Checkpoint>();
+		c.checkpoint = index;
+		c.direction = 1;
+		c.startCheckpoint = name == "Start Checkpoint";
+		c.randomSprites = Blanks(6);
+		c.enabledSprite = c.perfectSprite = c.lastCheckpointSprite = new Sprite();
+		return g;
+	}
+
+	static void Coin(Transform stage, float x, float y)
+	{
+		GameObject coin = Obj("Coin", stage, x, y, typeof(SpriteRenderer), typeof(Animator), typeof(Coin));
+		Box(coin, 0.4f, 0.4f);
+	}
+
+	public static Player BuildPlayer(Transform stage, float x, float y)
+	{
+		GameObject g = Obj("Player", stage, x, y, typeof(Animator), typeof(Rigidbody2D));
+		g.transform.localScale = new Vector3(0.5f, 0.5f, 1);
+		g.layer = playerLayer;
+		Transform t = g.transform;
+		Obj("Bounds", t, 0, 0, typeof(Animator));
+		GameObject upper = Obj("Upper Body", t);
+		SpriteRenderer[] renderers = new SpriteRenderer[10];
+		renderers[0] = Obj("Head", upper.transform, 0, 0.6f, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[1] = Obj("Body", upper.transform, 0, 0, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		Obj("Extra 0", renderers[1].transform).SetActive(false);
+		Obj("Extra 1", renderers[1].transform).SetActive(false);
+		renderers[2] = Obj("Front Arm", upper.transform, 0.2f, 0, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[3] = Obj("Front Forearm", renderers[2].transform, 0, -0.3f, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[4] = Obj("Back Arm", upper.transform, -0.2f, 0, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[5] = Obj("Back Forearm", renderers[4].transform, 0, -0.3f, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[6] = Obj("Front Leg", t, 0.1f, -0.5f, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[7] = Obj("Front Leg Bottom", renderers[6].transform, 0, -0.3f, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[8] = Obj("Back Leg", t, -0.1f, -0.5f, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+		renderers[9] = Obj("Back Leg Bottom", renderers[8].transform, 0, -0.3f, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+
+		Player p = g.AddComponent<Player>();
+		p.playerSpriteRenderers = renderers;
+		p.deathLines = Blanks(8);
+		p.raycastLayer = 1 << groundLayer;
+		p.mainCameraMask = -1;
+		// Local sizes at the player's 0.5 scale: body 0.5 x 0.8, feet reach 0.85 below the centre
+		p.body = PlayerCollider(t, p, "Body Collider", 0, 0, 1, 1.6f);
+		p.head = PlayerCollider(t, p, "Head Collider", 0, 0.8f, 0.8f, 0.4f);
+		p.feet = PlayerCollider(t, p, "Feet Collider", 0, -0.9f, 0.6f, 1.6f);
+		p.hands = PlayerCollider(t, p, "Hands Collider", 0.6f, 0.2f, 0.4f, 0.6f);
+		p.speedParticles = Obj("Speed Particles", t, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		p.gravParticles = Obj("Gravity Particles", t, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		p.firedParticles = Obj("Fired Particles", t, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+		Obj("Smoke", p.firedParticles.transform, 0, 0, typeof(ParticleSystem));
+		return p;
+	}
+
+	static BoxCollider2D PlayerCollider(Transform player, Player p, string name, float x, float y, float w, float h)
+	{
+		GameObject g = Obj(name, player, x, y);
+		g.layer = playerLayer;
+		g.AddComponent<PlayersCollider>().player = p;
+		return Box(g, w, h);
+	}
+
+	static void RegisterPrefabs()
+	{
+		Host.RegisterAsset("BillingManager", () => new GameObject("BillingManager", typeof(BillingManager)));
+		Host.RegisterAsset("Plugin Manager", () => new GameObject("Plugin Manager", typeof(PluginManager)));
+		Host.RegisterAsset("Prefabs/Bottom Panel", () =>
+		{
+			GameObject g = UI("Bottom Panel", null, typeof(Image), typeof(Animator));
+			CurrencyPanel cp = g.AddComponent<CurrencyPanel>();
+			cp.coins = Label("Coins", g.transform);
+			cp.badges = Label("Badges", g.transform);
+			return g;
+		});
+		Host.RegisterAsset("Prefabs/Daily Quests Small", () =>
+		{
+			GameObject g = UI("Daily Quests Small", null);
+			for (int i = 0; i < 4; i++) UI("Quest " + i, g.transform, typeof(Image));
+			return g;
+		});
+		Host.RegisterAsset("Prefabs/Stage Goals", () =>
+		{
+			GameObject g = UI("Stage Goals", null, typeof(Image));
+			for (int i = 1; i <= 3; i++) Label("Goal", UI("Star" + i, g.transform, typeof(Image)).transform);
+			return g;
+		});
+		Host.RegisterAsset("Stage Text", () => Obj("Stage Text", null, 0, 0, typeof(SpriteRenderer), typeof(Animator)));
+		Host.RegisterAsset("Spawning Player", () =>
+		{
+			GameObject g = Obj("Spawning Player", null, 0, 0, typeof(ParticleCheck));
+			ParticleSystem ps = Obj("Portal Particles", g.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			ps.startDelay = 1.55f;
+			ps.loop = false;
+			ps.duration = 1;
+			return g;
+		});
+		Host.RegisterAsset("Sparks", () => Particles("Sparks", "Sparks Child"));
+		Host.RegisterAsset("Coins Pickup", () => Particles("Coins Pickup", null));
+		Host.RegisterAsset("Death", () =>
+		{
+			GameObject g = Obj("Death", null);
+			g.SetActive(false);
+			ParticleSystem ps = Obj("Death Particles", g.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			ps.duration = 2;
+			ps.loop = false;
+			Obj("Text", g.transform, 0, 0, typeof(SpriteRenderer), typeof(Animator));
+			return g;
+		});
+		Host.RegisterAsset("Body Part", () => Obj("Body Part", null, 0, 0, typeof(SpriteRenderer), typeof(Rigidbody2D)));
+		Host.RegisterAsset("Prefabs/No deaths multiplier", () =>
+		{
+			GameObject g = UI("No deaths multiplier", null, typeof(Animator));
+			NoDeathsMultiplier m = g.AddComponent<NoDeathsMultiplier>();
+			m.prize = Label("Prize", g.transform);
+			m.coinValue = Label("Coin Value", g.transform);
+			m.tapToWin = UI("Tap To Win", g.transform, typeof(Animator));
+			m.tapToWin.SetActive(false);
+			return g;
+		});
+		Host.RegisterAsset("Prefabs/Glow", () => UI("Glow", null, typeof(Image)));
+		Host.RegisterAsset("Prefabs/Tick Glow", () => UI("Tick Glow", null, typeof(Image)));
+	}
+
+	static GameObject Particles(string name, string child)
+	{
+		GameObject g = Obj(name, null, 0, 0, typeof(ParticleSystem));
+		if (child != null) Obj(child, g.transform, 0, 0, typeof(ParticleSystem));
+		return g;
+	}
+
+	static void RegisterClipEvents()
+	{
+		Host.RegisterClipEvent("Wipe Transition", 1, "TransitionDone");
+		Host.RegisterClipEvent("Coin_Collect", 1, "Disable");
+		Host.RegisterClipEvent("No_Deaths_Success", 1, "noDeathDone");
+		Host.RegisterClipEvent("No_Deaths_Failure", 1, "noDeathDone");
+		Host.RegisterClipEvent("Player_Run", 0.25f, "SoundFX_Footstep");
+		Host.RegisterClipEvent("Player_Run", 0.75f, "SoundFX_Footstep");
+	}
+}
