@@ -14,7 +14,7 @@ public static class Play
 	{
 		Host.LoadScene("Stage1");
 		Queue<(float time, KeyCode key)> due = new Queue<(float, KeyCode)>(presses.OrderBy(p => p.time));
-		HashSet<string> reached = new HashSet<string>();
+		HashSet<int> reached = new HashSet<int>();
 		bool dead = true, complete = false, spawned = false;
 		int frames = 0;
 		float t = 0, completedAt = -1;
@@ -26,8 +26,8 @@ public static class Play
 			LevelManager lm = LevelManager.instance;
 			if (lm == null || lm.player == null) continue;
 
-			foreach (Checkpoint c in Checkpoints().Where(c => c.collected && reached.Add(c.name)))
-				log($"{t,6:0.00}s  {c.name} reached ({lm.coins} coins so far)");
+			foreach (Checkpoint c in Checkpoints().Where(c => c.collected && reached.Add(c.checkpoint)))
+				log($"{t,6:0.00}s  {(c.startCheckpoint ? "start checkpoint" : "checkpoint " + c.checkpoint)} reached ({lm.coins} coins so far)");
 			if (lm.playerDead != dead)
 			{
 				dead = lm.playerDead;

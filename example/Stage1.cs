@@ -9,15 +9,15 @@ using UnityStandardAssets.ImageEffects;
 
 public static class Stage1
 {
-	public const float SpikeX = 24f, CheckpointX = 12f, PortalX = 40f;
+	public const float SpikeX = 24f, CheckpointX = 12f, Checkpoint2X = 30f, PortalX = 40f;
 	static int groundLayer, playerLayer;
 
-	/// <summary>Registers the scene "Stage1", the prefabs it loads and its clip events.</summary>
-	public static void Register()
+	/// <summary>Registers the scene "Stage1" (or the same course under another stage's name), the prefabs it loads and its clip events.</summary>
+	public static void Register(string sceneName = "Stage1")
 	{
 		groundLayer = LayerMask.NameToLayer("Ground");
 		playerLayer = LayerMask.NameToLayer("Player");
-		Host.RegisterScene("Stage1", BuildScene);
+		Host.RegisterScene(sceneName, BuildScene);
 		RegisterPrefabs();
 		RegisterClipEvents();
 		foreach (string sound in Sounds) Host.RegisterAsset("Audio/" + sound, () => new AudioClip { name = sound });
@@ -125,7 +125,7 @@ public static class Stage1
 	{
 		GameObject window = UI("Stage Window", canvas, typeof(Image), typeof(Animator));
 		Transform w = window.transform;
-		Label("Name", w, "Stage 1");
+		Label("Name", w, "Stage " + Host.SceneName.Substring(5));
 		Label("How to", w);
 		UI("Coin Icon", w, typeof(Image));
 		StageWindow sw = window.AddComponent<StageWindow>();
@@ -154,8 +154,8 @@ public static class Stage1
 
 		GameObject start = Checkpoint(stage, "Start Checkpoint", 1, 0);
 		start.tag = "Untagged";
-		GameObject cp = Checkpoint(stage, "Checkpoint", CheckpointX, 1);
-		cp.tag = "Checkpoint";
+		Checkpoint(stage, "Checkpoint", CheckpointX, 1).tag = "Checkpoint";
+		Checkpoint(stage, "Checkpoint", Checkpoint2X, 2).tag = "Checkpoint";
 
 		for (int i = 0; i < 16; i++) Coin(stage, 3 + i * 0.75f, 0.6f);
 		for (int i = 0; i < 16; i++) Coin(stage, 14 + i * 0.5f, 0.6f);
@@ -309,6 +309,22 @@ public static class Stage1
 			m.tapToWin.SetActive(false);
 			return g;
 		});
+		Host.RegisterAsset("Prefabs/UFO", () => Obj("UFO", null, 0, 0, typeof(SpriteRenderer), typeof(PlayerFollower)));
+		Host.RegisterAsset("Prefabs/IAP", () =>
+		{
+			GameObject g = UI("IAP", null, typeof(Image));
+			IAPScreen iap = g.AddComponent<IAPScreen>();
+			string[] products = { "Legend Pack", "Starter Pack", "Standard Pack", "Premium Pack", "Hero's Pack", "Winner's Pack", "Champ's Pack", "Remove Ads" };
+			iap.purchaseButtons = new GameObject[products.Length];
+			for (int i = 0; i < products.Length; i++)
+			{
+				iap.purchaseButtons[i] = UI(products[i] + " Button", g.transform, typeof(Image));
+				Label("Name", iap.purchaseButtons[i].transform, products[i]);
+				Label("Value Text", iap.purchaseButtons[i].transform);
+			}
+			iap.adFreeButton = iap.purchaseButtons[products.Length - 1];
+			return g;
+		});
 		Host.RegisterAsset("Prefabs/Glow", () => UI("Glow", null, typeof(Image)));
 		Host.RegisterAsset("Prefabs/Tick Glow", () => UI("Tick Glow", null, typeof(Image)));
 	}
@@ -326,6 +342,7 @@ public static class Stage1
 		Host.RegisterClipEvent("Coin_Collect", 1, "Disable");
 		Host.RegisterClipEvent("No_Deaths_Success", 1, "noDeathDone");
 		Host.RegisterClipEvent("No_Deaths_Failure", 1, "noDeathDone");
+		Host.RegisterClipEvent("No_Deaths_Success_Check", 1, "noDeathDone");
 		Host.RegisterClipEvent("Player_Run", 0.25f, "SoundFX_Footstep");
 		Host.RegisterClipEvent("Player_Run", 0.75f, "SoundFX_Footstep");
 	}

@@ -66,6 +66,26 @@ namespace Vex.Tests
 			return clone;
 		}
 
+		/// <summary>Loads the example's course under this stage's name and runs until the player has spawned.</summary>
+		protected static LevelManager StartStage(string name = "Stage1")
+		{
+			Stage1.Register(name);
+			Host.LoadScene(name);
+			Assert.True(RunUntil(() => LevelManager.instance != null && !LevelManager.instance.playerDead && !LevelManager.gamePaused, 3));
+			return LevelManager.instance;
+		}
+
+		/// <summary>Steps frames until the condition holds; false if it never did within the time.</summary>
+		protected static bool RunUntil(Func<bool> condition, float seconds)
+		{
+			for (float t = 0; t < seconds; t += Play.FrameTime)
+			{
+				if (condition()) return true;
+				Host.Step(1, Play.FrameTime);
+			}
+			return condition();
+		}
+
 		public void Dispose() => File.Delete(prefsFile);
 	}
 }
