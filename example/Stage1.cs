@@ -13,11 +13,11 @@ public static class Stage1
 	static int groundLayer, playerLayer;
 
 	/// <summary>Registers the scene "Stage1" (or the same course under another stage's name), the prefabs it loads and its clip events.</summary>
-	public static void Register(string sceneName = "Stage1")
+	public static void Register(string sceneName = "Stage1", Action<Transform> course = null)
 	{
 		groundLayer = LayerMask.NameToLayer("Ground");
 		playerLayer = LayerMask.NameToLayer("Player");
-		Host.RegisterScene(sceneName, BuildScene);
+		Host.RegisterScene(sceneName, () => BuildScene(course ?? BuildCourse));
 		RegisterPrefabs();
 		RegisterClipEvents();
 		foreach (string sound in Sounds) Host.RegisterAsset("Audio/" + sound, () => new AudioClip { name = sound });
@@ -57,7 +57,7 @@ public static class Stage1
 	}
 	public static Sprite[] Blanks(int count) { Sprite[] s = new Sprite[count]; for (int i = 0; i < count; i++) s[i] = new Sprite(); return s; }
 
-	static void BuildScene()
+	static void BuildScene(Action<Transform> course)
 	{
 		new GameObject("Audio Manager", typeof(AudioManager));
 		new GameObject("Swipe Tracker", typeof(SwipeTracker));
@@ -76,7 +76,7 @@ public static class Stage1
 		lm.transition = transition;
 
 		GameObject stage = Obj("Stage", null);
-		BuildCourse(stage.transform);
+		course(stage.transform);
 		Player player = BuildPlayer(stage.transform, 0, 1);
 		cam.GetComponent<TrackingCamera>().target = player.transform;
 	}
@@ -147,44 +147,47 @@ public static class Stage1
 		foreach (string b in new[] { "Play Button", "Retry Button", "Menu Button" }) UI(b, w, typeof(Image));
 	}
 
-	// A course along the ground: coins, a start checkpoint, a checkpoint, a spike and the portal.
+	// A course along the ground: coins, a start checkpoint, two checkpoints, a spike and the portal.
 	static void BuildCourse(Transform stage)
 	{
-		Floor(stage, -6, 60);
+		Block(stage, "Block", -6, 60);
 
-		GameObject start = Checkpoint(stage, "Start Checkpoint", 1, 0);
-		start.tag = "Untagged";
+		Checkpoint(stage, "Start Checkpoint", 1, 0);
 		Checkpoint(stage, "Checkpoint", CheckpointX, 1).tag = "Checkpoint";
 		Checkpoint(stage, "Checkpoint", Checkpoint2X, 2).tag = "Checkpoint";
 
 		for (int i = 0; i < 16; i++) Coin(stage, 3 + i * 0.75f, 0.6f);
 		for (int i = 0; i < 16; i++) Coin(stage, 14 + i * 0.5f, 0.6f);
 
-		GameObject spike = Obj("Spike", stage, SpikeX, 0.25f, typeof(SpriteRenderer));
-		Box(spike, 0.8f, 0.5f);
+		Spike(stage, SpikeX);
 
 		GameObject portal = Obj("Portal", stage, PortalX, 1, typeof(SpriteRenderer), typeof(Animator), typeof(Portal));
 		Box(portal, 1, 2);
 		Obj("Portal Glow", portal.transform).SetActive(false);
 	}
 
-	// A floor block: its surface at y = 0; the game reads the colliders by name
-	static void Floor(Transform stage, float from, float to)
+	public static GameObject Spike(Transform stage, float x)
 	{
-		GameObject block = Obj("Block", stage, (from + to) / 2, 0, typeof(SpriteRenderer));
-		float width = to - from;
-		GameObject top = Obj("Top", block.transform);
-		Box(top, width, 0.55f, false, -0.225f);
-		GameObject left = Obj("Left", block.transform, -width / 2, -1);
-		Box(left, 0.1f, 1.8f, false);
-		GameObject right = Obj("Right", block.transform, width / 2, -1);
-		Box(right, 0.1f, 1.8f, false);
-		GameObject bottom = Obj("Base", block.transform, 0, -2);
-		Box(bottom, width, 0.1f, false);
-		foreach (Transform t in block.transform) t.gameObject.layer = groundLayer;
+		GameObject spike = Obj("Spike", stage, x, 0.25f, typeof(SpriteRenderer));
+		Box(spike, 0.8f, 0.5f);
+		return spike;
 	}
 
-	static GameObject Checkpoint(Transform stage, string name, float x, int index)
+	// A block whose surface is at the given height; the game reads its colliders by name (Top, Left, Right, Base)
+	public static GameObject Block(Transform stage, string name, float from, float to, float top = 0)
+	{
+		GameObject block = Obj(name, stage, (from + to) / 2, top, typeof(SpriteRenderer));
+		Transform colliders = Obj("Colliders", block.transform).transform;
+		float width = to - from;
+		Box(Obj("Top", colliders), width, 0.55f, false, -0.225f);
+		Box(Obj("Left", colliders, -width / 2, -1), 0.1f, 1.8f, false);
+		Box(Obj("Right", colliders, width / 2, -1), 0.1f, 1.8f, false);
+		Box(Obj("Base", colliders, 0, -2), width, 0.1f, false);
+		foreach (Transform t in colliders) t.gameObject.layer = groundLayer;
+		return block;
+	}
+
+	public static GameObject Checkpoint(Transform stage, string name, float x, int index)
 	{
 		GameObject g = Obj(name, stage, x, 1, typeof(SpriteRenderer));
 		Box(g, 0.5f, 2);
@@ -199,7 +202,7 @@ public static class Stage1
 		return g;
 	}
 
-	static void Coin(Transform stage, float x, float y)
+	public static void Coin(Transform stage, float x, float y)
 	{
 		GameObject coin = Obj("Coin", stage, x, y, typeof(SpriteRenderer), typeof(Animator), typeof(Coin));
 		Box(coin, 0.4f, 0.4f);

@@ -6,5 +6,6 @@ public class CameraZoom : MonoBehaviour
 
 		public void Collided ()
 		{				
+				TrackingCamera.instance.zoomSize = zoomSize;
 		}
 }

@@ -13,6 +13,10 @@ public class TrackingCamera : MonoBehaviour
 		//1 while a cutscene drives the camera: it eases in slowly
 		public int cinematicState = 0;
 
+		//Orthographic size the camera eases to (Zoomers change it)
+		public float zoomSize;
+		private float startSize;
+
 		private Vector3 velocity;
 
 		public static TrackingCamera instance;
@@ -20,10 +24,12 @@ public class TrackingCamera : MonoBehaviour
 		void Awake ()
 		{
 				instance = this;
+				startSize = zoomSize = GetComponent<Camera> ().orthographicSize;
 		}
 
 		void LateUpdate ()
 		{
+				GetComponent<Camera> ().orthographicSize = Mathf.Lerp (GetComponent<Camera> ().orthographicSize, zoomSize, Time.deltaTime * 2);
 				if (target == null) {
 						return;
 				}
@@ -45,8 +51,11 @@ public class TrackingCamera : MonoBehaviour
 				velocity = Vector3.zero;
 		}
 
+		//A respawn: straight to the target, at the starting zoom
 		public void SnapToTarget ()
 		{
+				zoomSize = startSize;
+				GetComponent<Camera> ().orthographicSize = startSize;
 				if (target == null) {
 						return;
 				}

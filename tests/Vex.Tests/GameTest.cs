@@ -66,10 +66,10 @@ namespace Vex.Tests
 			return clone;
 		}
 
-		/// <summary>Loads the example's course under this stage's name and runs until the player has spawned.</summary>
-		protected static LevelManager StartStage(string name = "Stage1")
+		/// <summary>Loads the example's course (or the given one) under this stage's name and runs until the player has spawned.</summary>
+		protected static LevelManager StartStage(string name = "Stage1", Action<UnityEngine.Transform> course = null)
 		{
-			Stage1.Register(name);
+			Stage1.Register(name, course);
 			Host.LoadScene(name);
 			Assert.True(RunUntil(() => LevelManager.instance != null && !LevelManager.instance.playerDead && !LevelManager.gamePaused, 3));
 			return LevelManager.instance;
