@@ -13,11 +13,11 @@ public static class Stage1
 	static int groundLayer, playerLayer;
 
 	/// <summary>Registers the scene "Stage1" (or the same course under another stage's name), the prefabs it loads and its clip events.</summary>
-	public static void Register(string sceneName = "Stage1", Action<Transform> course = null)
+	public static void Register(string sceneName = "Stage1", Action<Transform> course = null, Action<LevelManager> saved = null)
 	{
 		groundLayer = LayerMask.NameToLayer("Ground");
 		playerLayer = LayerMask.NameToLayer("Player");
-		Host.RegisterScene(sceneName, () => BuildScene(course ?? BuildCourse));
+		Host.RegisterScene(sceneName, () => BuildScene(course ?? BuildCourse, saved));
 		RegisterPrefabs();
 		RegisterClipEvents();
 		foreach (string sound in Sounds) Host.RegisterAsset("Audio/" + sound, () => new AudioClip { name = sound });
@@ -57,7 +57,7 @@ public static class Stage1
 	}
 	public static Sprite[] Blanks(int count) { Sprite[] s = new Sprite[count]; for (int i = 0; i < count; i++) s[i] = new Sprite(); return s; }
 
-	static void BuildScene(Action<Transform> course)
+	static void BuildScene(Action<Transform> course, Action<LevelManager> saved)
 	{
 		new GameObject("Audio Manager", typeof(AudioManager));
 		new GameObject("Swipe Tracker", typeof(SwipeTracker));
@@ -74,11 +74,14 @@ public static class Stage1
 		LevelManager lm = level.AddComponent<LevelManager>();
 		lm.windowCallDelay = 0;
 		lm.transition = transition;
+		lm.newBest = GameObject.Find("Canvas").transform.Find("New Best").gameObject;
+		saved?.Invoke(lm);
 
 		GameObject stage = Obj("Stage", null);
 		course(stage.transform);
 		Player player = BuildPlayer(stage.transform, 0, 1);
 		cam.GetComponent<TrackingCamera>().target = player.transform;
+		lm.player = player;
 	}
 
 	static void BuildCanvas(out GameObject transition)
@@ -96,6 +99,7 @@ public static class Stage1
 		UI("Icon", deaths.transform, typeof(Image));
 		Label("Deaths Text", deaths.transform, "0");
 		UI("Small Pause Button", c, typeof(Image));
+		UI("New Best", c, typeof(Image)).SetActive(false);
 		UI("Small Retry Button", c, typeof(Image));
 
 		GameObject paused = UI("Paused", c);
@@ -125,7 +129,7 @@ public static class Stage1
 	{
 		GameObject window = UI("Stage Window", canvas, typeof(Image), typeof(Animator));
 		Transform w = window.transform;
-		Label("Name", w, "Stage " + Host.SceneName.Substring(5));
+		Label("Name", w, Host.SceneName.StartsWith("Stage") ? "Stage " + Host.SceneName.Substring(5) : Host.SceneName);
 		Label("How to", w);
 		UI("Coin Icon", w, typeof(Image));
 		StageWindow sw = window.AddComponent<StageWindow>();
@@ -310,6 +314,14 @@ public static class Stage1
 			m.coinValue = Label("Coin Value", g.transform);
 			m.tapToWin = UI("Tap To Win", g.transform, typeof(Animator));
 			m.tapToWin.SetActive(false);
+			return g;
+		});
+		Host.RegisterAsset("Prefabs/Marathon Bar", () =>
+		{
+			GameObject g = UI("Marathon Bar", null, typeof(Image), typeof(Animator));
+			foreach (string part in new[] { "Head", "Bar", "Icon" }) UI(part, g.transform, typeof(Image));
+			Label("Title", g.transform);
+			Label("Time", g.transform);
 			return g;
 		});
 		Host.RegisterAsset("Prefabs/UFO", () => Obj("UFO", null, 0, 0, typeof(SpriteRenderer), typeof(PlayerFollower)));

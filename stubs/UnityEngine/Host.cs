@@ -43,6 +43,8 @@ namespace UnityHost
 		public static bool QuitRequested => Application.quitRequested;
 		public static IReadOnlyList<string> OpenedUrls => Application.openedUrls;
 		public static string SceneName => World.sceneName;
+		/// <summary>Exceptions thrown by scripts during messages, logged and passed over as Unity does.</summary>
+		public static IReadOnlyList<Exception> Errors => World.errors;
 
 		/// <summary>Loads a scene now, as the player does at start.</summary>
 		public static void LoadScene(string name) => World.LoadNow(name);

@@ -19,10 +19,11 @@ namespace UnityEngine
 		class Timer { public MonoBehaviour target; public string method; public float at, repeat; }
 		static readonly List<Timer> timers = new List<Timer>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+		internal static readonly List<Exception> errors = new List<Exception>();
 
 		internal static void Reset()
 		{
-			objects.Clear(); doomed.Clear(); timers.Clear();
+			objects.Clear(); doomed.Clear(); timers.Clear(); errors.Clear();
 			sceneName = ""; pendingScene = null; buildingAsset = loadingScene = false;
 		}
 
@@ -41,8 +42,13 @@ namespace UnityEngine
 			if (m == null) return false;
 			ParameterInfo[] ps = m.GetParameters();
 			object[] args = ps.Length == 0 ? null : new[] { arg ?? (ps[0].HasDefaultValue ? ps[0].DefaultValue : null) };
+			// As in Unity, an exception in a message is logged and the frame goes on.
 			try { m.Invoke(c, args); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+			catch (TargetInvocationException e)
+			{
+				errors.Add(e.InnerException);
+				Debug.LogError(e.InnerException.GetType().Name + " in " + c.GetType().Name + "." + name + ": " + e.InnerException.Message);
+			}
 			return true;
 		}
 		internal static void SendToObject(GameObject g, string name, object arg = null)

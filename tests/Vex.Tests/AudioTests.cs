@@ -45,9 +45,8 @@ namespace Vex.Tests
 
 			lm.ReloadScene();
 			Assert.Equal(new[] { "reverse" }, audio.GetComponents<AudioSource>().Where(s => s.isPlaying).Select(s => s.clip.name));
-			Assert.True(RunUntil(() => LevelManager.instance != lm && LevelManager.instance.player != null, 2));
+			Assert.True(RunUntil(() => LevelManager.instance != lm && Playing("easy loop 1"), 2));
 			Assert.Same(audio, AudioManager.instance);
-			Assert.True(Playing("easy loop 1"));
 
 			audio.mute = true;
 			audio.Play("coincollect");

@@ -86,6 +86,13 @@ namespace Vex.Tests
 			return condition();
 		}
 
-		public void Dispose() => File.Delete(prefsFile);
+		/// <summary>Set by a test whose path logs a script exception in Unity too.</summary>
+		protected bool scriptErrorsExpected;
+
+		public void Dispose()
+		{
+			File.Delete(prefsFile);
+			if (!scriptErrorsExpected) Assert.Empty(Host.Errors);
+		}
 	}
 }
