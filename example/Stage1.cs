@@ -203,6 +203,8 @@ public static class Stage1
 		c.startCheckpoint = name == "Start Checkpoint";
 		c.randomSprites = Blanks(6);
 		c.enabledSprite = c.perfectSprite = c.lastCheckpointSprite = new Sprite();
+		c.marathonTime = Label("Marathon Time", g.transform);
+		c.marathonTime.gameObject.SetActive(false);
 		return g;
 	}
 
@@ -322,6 +324,30 @@ public static class Stage1
 			foreach (string part in new[] { "Head", "Bar", "Icon" }) UI(part, g.transform, typeof(Image));
 			Label("Title", g.transform);
 			Label("Time", g.transform);
+			return g;
+		});
+		Host.RegisterAsset("Prefabs/Prize", () =>
+		{
+			GameObject g = UI("Prize", null, typeof(Prize));
+			Prize prize = g.GetComponent<Prize>();
+			prize.prizes = new GameObject[7];
+			for (int i = 0; i < prize.prizes.Length; i++)
+			{
+				prize.prizes[i] = UI("Prize " + i, g.transform);
+				Label("Prize", prize.prizes[i].transform);
+				prize.prizes[i].SetActive(false);
+			}
+			return g;
+		});
+		Host.RegisterAsset("Prefabs/Daily Quest Complete", () =>
+		{
+			GameObject g = UI("Daily Quest Complete", null, typeof(Image), typeof(Animator));
+			UI("Quest", g.transform, typeof(Image));
+			DailyQuestComplete d = g.AddComponent<DailyQuestComplete>();
+			d.title = Label("Title", g.transform);
+			d.desc = Label("Desc", g.transform);
+			d.icon = UI("Icon", g.transform, typeof(Image)).GetComponent<Image>();
+			d.confetti = d.coinParticles = d.badgeParticles = Resources.Load<GameObject>("Coins Pickup");
 			return g;
 		});
 		Host.RegisterAsset("Prefabs/UFO", () => Obj("UFO", null, 0, 0, typeof(SpriteRenderer), typeof(PlayerFollower)));

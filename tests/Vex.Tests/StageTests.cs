@@ -17,8 +17,7 @@ namespace Vex.Tests
 					respawns.Add((LevelManager.instance.deaths, LevelManager.instance.player.transform.position.x, LevelManager.instance.playerCheckpoint));
 			});
 
-			Assert.Equal(1, respawns.Count);
-			Assert.Equal(1, respawns[0].deaths);
+			Assert.Equal(1, Assert.Single(respawns).deaths);
 			Assert.Equal(Stage1.CheckpointX, respawns[0].checkpoint.x, 1);
 			Assert.Equal(Stage1.CheckpointX, respawns[0].x, 1);
 

@@ -1,0 +1,205 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityHost;
+using UnityStandardAssets.ImageEffects;
+using static Stage1;
+
+namespace Vex.Tests
+{
+	/// <summary>The menu scenes and the window prefabs the tests load, built the host's way with what the game's code looks up there.</summary>
+	public static class Menus
+	{
+		/// <summary>A menu scene: camera, audio, canvas with the transition, and a LevelManager saved with onMenu.</summary>
+		public static void Register(string name, Action<Transform, LevelManager> build)
+		{
+			Stage1.Register();
+			RegisterWindows();
+			Host.RegisterScene(name, () =>
+			{
+				new GameObject("Audio Manager", typeof(AudioManager));
+				GameObject cam = Obj("Main Camera", null, 0, 0, typeof(Camera), typeof(BloomOptimized));
+				cam.tag = "MainCamera";
+				cam.transform.position = new Vector3(0, 0, -10);
+				Transform canvas = UI("Canvas", null, typeof(Canvas), typeof(Animator)).transform;
+				GameObject transition = UI("Transition", canvas, typeof(Animator), typeof(SceneSwitcher));
+				for (int i = 0; i < 3; i++) UI("Wipe " + i, transition.transform, typeof(Image));
+				UI("Loading", transition.transform, typeof(CanvasGroup));
+				transition.SetActive(false);
+				GameObject quests = UI("Quests Button", canvas, typeof(Image));
+				Label("Quest Notifications", quests.transform);
+				GameObject shop = UI("Shop Button", canvas, typeof(Image), typeof(Animator));
+				UI("Icon", shop.transform, typeof(Image));
+				Label("Label", shop.transform, "Shop");
+				Label("Shop Notifications", UI("Notification", shop.transform, typeof(Image)).transform);
+				UI("Bottom Panel", canvas, typeof(Image));
+				LevelManager lm = new GameObject("LevelManager").AddComponent<LevelManager>();
+				lm.onMenu = true;
+				lm.playerDead = false;
+				lm.windowCallDelay = 0;
+				lm.transition = transition;
+				lm.coinText = Label("Coins Text", canvas);
+				lm.badgesText = Label("Badges Text", canvas);
+				build(canvas, lm);
+			});
+		}
+
+		/// <summary>Stage Select with the Stage Window and, for each act given, its marathon button.</summary>
+		public static void StageSelect(params int[] marathons)
+		{
+			Register("Stage Select", (canvas, lm) =>
+			{
+				GameObject window = UI("Stage Window", canvas, typeof(Image), typeof(Animator));
+				StageWindow sw = window.AddComponent<StageWindow>();
+				sw.title = Label("Name", window.transform, "Stage").gameObject;
+				sw.goals = new[] { Label("Goal 1", window.transform), Label("Goal 2", window.transform), Label("Goal 3", window.transform) };
+				sw.checks = new[] { UI("Tick 1", window.transform), UI("Tick 2", window.transform), UI("Tick 3", window.transform) };
+				sw.skulls = new Image[5];
+				for (int i = 0; i < 5; i++) sw.skulls[i] = UI("Skull " + i, window.transform, typeof(Image)).GetComponent<Image>();
+				sw.skullColours = new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red, new Color(1, 0, 1), Color.grey };
+				foreach (int act in marathons)
+				{
+					GameObject holder = UI("Marathon " + act, canvas);
+					GameObject trophy = UI("Trophy Icon", holder.transform);
+					UI("Incomplete", trophy.transform);
+					UI("Completed", trophy.transform);
+					UI("Saw Under", holder.transform, typeof(Image), typeof(Animator));
+					StageButton b = UI("Marathon Button", holder.transform, typeof(Image), typeof(Animator), typeof(StageButton)).GetComponent<StageButton>();
+					b.actButton = false; b.marathonButton = true; b.stageID = act; b.name = "Marathon " + (act + 1);
+					b.title = Label("Title", b.transform);
+					b.rewardPanel = UI("Reward Panel", b.transform, typeof(Image));
+					Label("Reward Title", b.rewardPanel.transform);
+					b.locked = UI("Locked", b.transform);
+					Label("Stars Needed", b.locked.transform);
+					b.locked.SetActive(false);
+				}
+			});
+		}
+
+		/// <summary>Main Menu with its daily bonus button, Facebook button and progress texts.</summary>
+		public static void MainMenu(Action<Transform, LevelManager> extra = null)
+		{
+			Register("Main Menu", (canvas, lm) =>
+			{
+				GameObject bonus = UI("Daily Bonus Button", canvas, typeof(Image));
+				Label("Label", bonus.transform, "Daily Bonus");
+				UI("Icon", bonus.transform, typeof(Image));
+				UI("Claimed", bonus.transform, typeof(Image));
+				GameObject today = UI("Today", bonus.transform, typeof(Prize));
+				Prize prize = today.GetComponent<Prize>();
+				prize.prizes = new GameObject[7];
+				for (int i = 0; i < 7; i++) { prize.prizes[i] = UI("Prize " + i, today.transform); Label("Prize", prize.prizes[i].transform); prize.prizes[i].SetActive(false); }
+				lm.dailyBonusButton = bonus;
+				GameObject facebook = UI("Facebook Button", canvas, typeof(Image));
+				Label("Log In", facebook.transform, "Log in");
+				Label("Reward", facebook.transform, "+250").gameObject.SetActive(false);
+				Label("Logged In", facebook.transform, "Logged in").gameObject.SetActive(false);
+				Label("Story Progress Text", canvas);
+				UI("Story Progress Bar", canvas, typeof(Image));
+				Label("Character Progress", canvas);
+				extra?.Invoke(canvas, lm);
+			});
+		}
+
+		/// <summary>The Statistics Pane: connecting, unable, tiles, leaderboard and no-page panels; nine tiles; eight rows and the "no results" row.</summary>
+		static GameObject StatisticsPane()
+		{
+			GameObject g = UI("Statistics Pane", null, typeof(Image));
+			StatisticsWindow w = g.AddComponent<StatisticsWindow>();
+			w.panels = new CanvasGroup[5];
+			for (int i = 0; i < 5; i++) w.panels[i] = UI("Panel " + i, g.transform, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+			w.connectingText = Label("Connecting Text", w.panels[0].transform);
+			w.leaderboardTiles = new GameObject[9];
+			for (int i = 0; i < 9; i++)
+			{
+				w.leaderboardTiles[i] = UI("Tile " + i, w.panels[2].transform, typeof(Image));
+				Label("Time", w.leaderboardTiles[i].transform);
+				Label("Place", w.leaderboardTiles[i].transform);
+			}
+			w.scores = new LeaderboardScore[9];
+			for (int i = 0; i < 9; i++)
+			{
+				GameObject row = UI("Row " + i, w.panels[3].transform, typeof(Animator), typeof(LeaderboardScore));
+				LeaderboardScore score = w.scores[i] = row.GetComponent<LeaderboardScore>();
+				score.rankBackground = UI("Rank Background", row.transform, typeof(Image)).GetComponent<Image>();
+				score.nameBackground = UI("Name Background", row.transform, typeof(Image)).GetComponent<Image>();
+				score.username = Label("Username", row.transform);
+				score.time = Label("Time", row.transform);
+				score.rank = Label("Rank", row.transform);
+			}
+			w.panelColours = w.leaderboardRankColours = w.leaderboardNameColours = new Color[10];
+			w.mainPanel = g.GetComponent<Image>();
+			w.buttons = new[] { UI("Back", g.transform, typeof(Image)).GetComponent<Image>() };
+			w.usernamePanel = UI("Username Panel", g.transform, typeof(Image), typeof(CanvasGroup)).GetComponent<Image>();
+			w.username = Label("Username", w.usernamePanel.transform);
+			w.titlePanel = UI("Title Panel", g.transform, typeof(Image)).GetComponent<Image>();
+			return g;
+		}
+
+		/// <summary>The window prefabs (Gift Found, Marathon Window, Countdown, Confetti, Ad Loading).</summary>
+		public static void RegisterWindows()
+		{
+			Host.RegisterAsset("Prefabs/Countdown", () => UI("Countdown", null, typeof(Animator)));
+			Host.RegisterAsset("Prefabs/Confetti", () =>
+			{
+				GameObject g = Obj("Confetti", null, 0, 0, typeof(Confetti));
+				g.GetComponent<Confetti>().particles = new[] { Obj("Bits", g.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
+				return g;
+			});
+			Host.RegisterAsset("Prefabs/Ad Loading", () => { GameObject g = UI("Ad Loading", null, typeof(Image)); Label("Back out", g.transform); return g; });
+			Host.RegisterAsset("Prefabs/Marathon Window", () => GiftWindow("Marathon Window", true));
+			Host.RegisterAsset("Prefabs/Gift Found", () => GiftWindow("Gift Found", false));
+			Host.RegisterAsset("Prefabs/Statistics Pane", StatisticsPane);
+			Host.RegisterAsset("Prefabs/Help Window", () =>
+			{
+				GameObject g = UI("Help Window", null, typeof(Image), typeof(Animator));
+				GiftFoundWindow w = g.AddComponent<GiftFoundWindow>();
+				w.helpWindow = true;
+				Label("Help1", g.transform, "A locked act opens with stars, marathons or badges.");
+				Label("Help2", g.transform, "A bonus stage gives three lives.");
+				Label("Desc", UI("Help3", g.transform).transform, "Gifts open in the shop.");
+				UI("Backdrop Gift", g.transform, typeof(Image));
+				UI("Backdrop", g.transform, typeof(Image));
+				UI("Claim Button", g.transform, typeof(Image));
+				return g;
+			});
+		}
+
+		/// <summary>A GiftFoundWindow: the gift, daily bonus and marathon windows share it.</summary>
+		static GameObject GiftWindow(string name, bool marathon)
+		{
+			GameObject g = UI(name, null, typeof(Image), typeof(Animator));
+			GameObject daily = UI("Daily Bonus Banner", g.transform);
+			daily.SetActive(false);
+			GiftFoundWindow w = g.AddComponent<GiftFoundWindow>();
+			w.marathonWindow = marathon;
+			w.prize = UI("Prize", g.transform, typeof(Prize)).GetComponent<Prize>();
+			w.prize.prizes = new GameObject[7];
+			for (int i = 0; i < 7; i++)
+			{
+				w.prize.prizes[i] = UI("Prize " + i, w.prize.transform);
+				Label("Prize", w.prize.prizes[i].transform);
+				w.prize.prizes[i].SetActive(false);
+			}
+			Label("Title", g.transform, "Gift Found!");
+			UI("Ray", g.transform, typeof(Image));
+			UI("Glow", g.transform, typeof(Image));
+			w.claimButton = UI("Claim Button", g.transform, typeof(Image));
+			w.doubleButton = UI("Double Button", g.transform, typeof(Image));
+			w.confetti = Resources.Load<GameObject>("Prefabs/Confetti");
+			if (marathon)
+			{
+				UI("Win Buttons", g.transform);
+				UI("Lose Buttons", g.transform);
+				UI("Facebook Share", g.transform, typeof(Image));
+				w.timePanel = UI("Time Panel", g.transform, typeof(Image));
+				w.time = Label("Time", w.timePanel.transform);
+				w.connectingWindow = UI("Connecting", g.transform, typeof(Image)).GetComponent<RectTransform>();
+				Label("Connecting Text", w.connectingWindow);
+				UI("Unable", w.connectingWindow).SetActive(false);
+				UI("Sent", w.connectingWindow).SetActive(false);
+			}
+			return g;
+		}
+	}
+}
