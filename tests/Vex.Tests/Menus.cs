@@ -44,11 +44,25 @@ namespace Vex.Tests
 			});
 		}
 
-		/// <summary>Stage Select with the Stage Window and, for each act given, its marathon button.</summary>
+		/// <summary>Stage Select: the scrolling camera, acts 0 to 2, the stages of act 0, the Stage Window and, for each act given, its marathon button.</summary>
 		public static void StageSelect(params int[] marathons)
 		{
 			Register("Stage Select", (canvas, lm) =>
 			{
+				GameObject cam = GameObject.Find("Main Camera");
+				ScrollBackground scroll = cam.AddComponent<ScrollBackground>();
+				scroll.stage = UI("Acts", canvas).transform;
+				scroll.parallaxLayers = new Transform[0];
+				scroll.canvasRestriction = new Vector2(2000, 0);
+				StageSelect tint = cam.AddComponent<StageSelect>();
+				tint.background = Obj("Background", null, 0, 0, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+				tint.diamonds = Obj("Diamonds", null, 0, 0, typeof(SpriteRenderer), typeof(Animator)).GetComponent<SpriteRenderer>();
+				tint.guiComponents = new Image[0];
+				tint.colouredGUI = new Color[0];
+				tint.colouredBackgrounds = new Color[9];
+				for (int i = 0; i < 9; i++) tint.colouredBackgrounds[i] = new Color(i / 9f, 0.5f, 1 - i / 9f);
+				tint.defaultBackgroundTarget = Color.white;
+
 				GameObject window = UI("Stage Window", canvas, typeof(Image), typeof(Animator));
 				StageWindow sw = window.AddComponent<StageWindow>();
 				sw.title = Label("Name", window.transform, "Stage").gameObject;
@@ -57,6 +71,21 @@ namespace Vex.Tests
 				sw.skulls = new Image[5];
 				for (int i = 0; i < 5; i++) sw.skulls[i] = UI("Skull " + i, window.transform, typeof(Image)).GetComponent<Image>();
 				sw.skullColours = new[] { Color.green, Color.yellow, new Color(1, 0.5f, 0), Color.red, new Color(1, 0, 1), Color.grey };
+
+				for (int act = 0; act < 3; act++)
+				{
+					StageButton a = Button("Act " + act + " Button", scroll.stage, act, 180 * act + 180);
+					a.stagesIncluded = UI(act == 0 ? "Tutorial" : "Act " + act, canvas, typeof(Animator));
+					if (act == 0)
+						for (int stage = 0; stage < 4; stage++)
+						{
+							StageButton b = Button("Stage " + stage + " Button", a.stagesIncluded.transform, stage, 0);
+							b.actButton = false;
+							b.name = "Stage " + (stage + 1);
+							b.difficulty = stage + 1;
+						}
+					a.stagesIncluded.SetActive(false);
+				}
 				foreach (int act in marathons)
 				{
 					GameObject holder = UI("Marathon " + act, canvas);
@@ -64,16 +93,48 @@ namespace Vex.Tests
 					UI("Incomplete", trophy.transform);
 					UI("Completed", trophy.transform);
 					UI("Saw Under", holder.transform, typeof(Image), typeof(Animator));
-					StageButton b = UI("Marathon Button", holder.transform, typeof(Image), typeof(Animator), typeof(StageButton)).GetComponent<StageButton>();
-					b.actButton = false; b.marathonButton = true; b.stageID = act; b.name = "Marathon " + (act + 1);
-					b.title = Label("Title", b.transform);
+					StageButton b = Button("Marathon Button", holder.transform, act, 0);
+					b.actButton = false; b.marathonButton = true; b.name = "Marathon " + (act + 1);
 					b.rewardPanel = UI("Reward Panel", b.transform, typeof(Image));
 					Label("Reward Title", b.rewardPanel.transform);
-					b.locked = UI("Locked", b.transform);
-					Label("Stars Needed", b.locked.transform);
-					b.locked.SetActive(false);
 				}
 			});
+			Host.RegisterClipEvent("Stage_Button_FulltoUnlock", 1, "ReturnMenuActivity");
+			Host.RegisterClipEvent("Stage_Button_FulltoHalf", 1, "ReturnMenuActivity");
+			Host.RegisterClipEvent("Stage_Button_HalftoUnlock", 1, "ReturnMenuActivity");
+		}
+
+		static StageButton Button(string name, Transform parent, int id, float x)
+		{
+			GameObject g = UI(name, parent, typeof(Image), typeof(Animator));
+			g.transform.localPosition = new Vector3(x, 0);
+			StageButton b = g.AddComponent<StageButton>();
+			b.stageID = id;
+			b.title = Label("Title", g.transform);
+			Label("Lock Title", b.title.transform).gameObject.SetActive(false);
+			b.deathCount = Label("Deaths", g.transform);
+			b.deathIcon = UI("Death Icon", g.transform, typeof(Image)).GetComponent<Image>();
+			b.starCount = Label("Star Count", g.transform);
+			GameObject stars = UI("Stars", g.transform);
+			b.stars = new Image[3];
+			for (int i = 0; i < 3; i++) b.stars[i] = UI("Star " + i, stars.transform, typeof(Image)).GetComponent<Image>();
+			b.starUnlocked = new Sprite { name = "Star Unlocked" };
+			b.locked = UI("Locked", g.transform);
+			Label("Stars Needed", b.locked.transform);
+			UI("Question Mark", UI("Locked Details", b.locked.transform).transform);
+			b.locked.SetActive(false);
+			b.starsNeeded = Label("Stars Needed Text", g.transform);
+			b.starsIcon = UI("Stars Icon", g.transform, typeof(Image)).GetComponent<Image>();
+			b.marathonsNeeded = Label("Marathons Needed", g.transform);
+			b.marathonsIcon = UI("Marathons Icon", g.transform, typeof(Image)).GetComponent<Image>();
+			b.badgesNeeded = Label("Badges Needed", g.transform);
+			b.badgesIcon = UI("Badges Icon", g.transform, typeof(Image)).GetComponent<Image>();
+			b.screenshot = UI("Screenshot", g.transform, typeof(Image));
+			b.tapToPlay = UI("Tap To Play", g.transform);
+			b.tapToPlay.SetActive(false);
+			b.giftNotification = UI("Gift", g.transform, typeof(Image));
+			b.lockedFont = new Font();
+			return b;
 		}
 
 		/// <summary>Main Menu with its daily bonus button, Facebook button and progress texts.</summary>
