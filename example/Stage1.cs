@@ -380,6 +380,7 @@ public static class Stage1
 	static void RegisterClipEvents()
 	{
 		Host.RegisterClipEvent("Wipe Transition", 1, "TransitionDone");
+		Host.RegisterClipEvent("Transition_Load Done", 1, "LoadingDone");
 		Host.RegisterClipEvent("Coin_Collect", 1, "Disable");
 		Host.RegisterClipEvent("No_Deaths_Success", 1, "noDeathDone");
 		Host.RegisterClipEvent("No_Deaths_Failure", 1, "noDeathDone");

@@ -35,7 +35,7 @@ namespace UnityHost
 		public static void RegisterClipEvent(string state, float time, string method, object arg = null)
 		{
 			if (!clipEvents.TryGetValue(state, out var list)) clipEvents[state] = list = new List<(float, string, object)>();
-			list.Add((time, method, arg));
+			if (!list.Contains((time, method, arg))) list.Add((time, method, arg));
 		}
 		public static void UsePrefsFile(string path) => PlayerPrefs.Use(path);
 		public static void SetPlatform(RuntimePlatform platform) => Application.platformChoice = platform;

@@ -162,6 +162,115 @@ namespace Vex.Tests
 			});
 		}
 
+		static readonly string[] ranks = { "Common", "Uncommon", "Rare", "Ultra Rare", "Legends" };
+
+		/// <summary>The Shop: pack buttons with their notifications and respin, the five character tabs and their grids, the character slot and the slot machine prefab.</summary>
+		public static void Shop()
+		{
+			Host.RegisterAsset("Slot Item", () => SlotItemObject("Slot Item", true));
+			Host.RegisterAsset("Shop Button", () =>
+			{
+				GameObject g = UI("Shop Button", null, typeof(Image), typeof(ShopButton));
+				ShopButton b = g.GetComponent<ShopButton>();
+				b.head = UI("Head", g.transform, typeof(Image)).GetComponent<Image>();
+				b.unlockedSprite = new Sprite { name = "Unlocked" };
+				b.lockedSprite = new Sprite { name = "Locked" };
+				return g;
+			});
+			Host.RegisterAsset("Slot Machine", () =>
+			{
+				GameObject g = UI("Slot Machine", null, typeof(Animator), typeof(SlotMachine));
+				SlotMachine m = g.GetComponent<SlotMachine>();
+				GameObject character = UI("Player Character", g.transform);
+				UI("Shade", character.transform, typeof(Image));
+				GameObject inner = SlotItemObject("Slot Item", false);
+				inner.transform.SetParent(character.transform, false);
+				UI("Items", g.transform);
+				UI("Back", g.transform, typeof(Image));
+				UI("Top", g.transform, typeof(Image));
+				UI("Ticker", g.transform, typeof(Animator));
+				m.itemPrefab = Resources.Load<GameObject>("Slot Item");
+				m.items = new System.Collections.Generic.List<GameObject>();
+				m.uncommonPieces = m.rarePieces = m.ultraRarePieces = m.legendaryPieces = Blanks(2);
+				m.confetti = Resources.Load<GameObject>("Prefabs/Confetti");
+				m.particles = Obj("Particles", g.transform, 0, 0, typeof(ParticleSystem));
+				m.tappingTutorial = UI("Tapping Tutorial", g.transform, typeof(Animator));
+				UI("Window", m.tappingTutorial.transform, typeof(Image));
+				m.tappingTutorial.SetActive(false);
+				return g;
+			});
+			Register("Shop", (canvas, lm) =>
+			{
+				GameObject.Find("Main Camera").AddComponent<Animator>();
+				UI("Slots", canvas);
+				UI("Character Selected", canvas, typeof(Image));
+				SlotItemObject("Character Slot", false).transform.SetParent(canvas, false);
+				lm.slotMachine = Resources.Load<GameObject>("Slot Machine");
+				lm.packButtons = new GameObject[5];
+				lm.slotMachineButtonNotifications = new GameObject[5];
+				GameObject tabs = UI("Character Buttons", canvas);
+				CharacterButton chooser = UI("Character Chooser", canvas, typeof(CharacterButton)).GetComponent<CharacterButton>();
+				chooser.characters = UI("Characters", canvas);
+				chooser.characterButtons = new GameObject[5];
+				chooser.characterContainers = new GameObject[5];
+				for (int i = 0; i < 5; i++)
+				{
+					GameObject pack = lm.packButtons[i] = UI(ranks[i] + " Pack", canvas, typeof(Image));
+					Label("Coins Text", pack.transform);
+					lm.slotMachineButtonNotifications[i] = UI("Notification", pack.transform, typeof(Image));
+					Label("Count", lm.slotMachineButtonNotifications[i].transform);
+					GameObject tab = chooser.characterButtons[i] = UI(ranks[i] + " Button", tabs.transform, typeof(Image));
+					Label("Progress Text", tab.transform);
+					UI("Progress Bar", tab.transform, typeof(Image));
+					for (int j = 0; j < 3; j++) UI("Part " + j, tab.transform, typeof(Image));
+					chooser.characterContainers[i] = UI(ranks[i] + " Characters", chooser.characters.transform);
+					ButtonContainer grid = UI("Grid", chooser.characterContainers[i].transform, typeof(ButtonContainer)).GetComponent<ButtonContainer>();
+					grid.rarity = i;
+					grid.buttonPrefab = Resources.Load<GameObject>("Shop Button");
+					chooser.characterContainers[i].SetActive(false);
+				}
+				lm.respinButton = UI("Respin Button", canvas, typeof(Image));
+				Label("Coins Text", lm.respinButton.transform);
+				Label("Off", UI("Respin Notification", lm.respinButton.transform, typeof(Image)).transform);
+				lm.respinButton.SetActive(false);
+			});
+		}
+
+		// A character in a slot: frame, name, and the ten body parts dressed from the skin's sheet
+		static GameObject SlotItemObject(string name, bool inMachine)
+		{
+			GameObject g = UI(name, null, typeof(Image), typeof(Animator));
+			GameObject character = UI("Character", g.transform, typeof(Animator));
+			SlotItem item = g.AddComponent<SlotItem>();
+			item.title = inMachine || name == "Character Slot" ? Label("Title", g.transform) : null;
+			item.rankings = Blanks(6);
+			Image[] parts = new Image[10];
+			for (int i = 0; i < 10; i++) parts[i] = UI("Part " + i, character.transform, typeof(Image)).GetComponent<Image>();
+			item.head = parts[0]; item.body = parts[1]; item.frontArm = parts[2]; item.frontForearm = parts[3]; item.backArm = parts[4];
+			item.backForearm = parts[5]; item.frontLeg = parts[6]; item.frontCalf = parts[7]; item.backLeg = parts[8]; item.backCalf = parts[9];
+			item.ps = Obj("Win Particles", g.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+			return g;
+		}
+
+		/// <summary>The opening cutscene: the camera's clip runs the CutsceneManager's events, the "Cutscene" plays the action.</summary>
+		public static void OpeningScene()
+		{
+			Register("Opening Scene", (canvas, lm) =>
+			{
+				GameObject cam = GameObject.Find("Main Camera");
+				cam.AddComponent<TrackingCamera>().target = Obj("Scene Player", null, 0, 0, typeof(SpriteRenderer)).transform;
+				cam.AddComponent<CutsceneManager>();
+				cam.AddComponent<Animator>().Play("Opening_Camera");
+				Obj("Cutscene", null, 0, 0, typeof(Animator));
+			});
+			Host.RegisterClipEvent("Opening_Camera", 0.1f, "OpeningCameraOffset");
+			Host.RegisterClipEvent("Opening_Camera", 0.2f, "PlayAction");
+			Host.RegisterClipEvent("Opening_Camera", 0.4f, "PlayDramaticBGM");
+			Host.RegisterClipEvent("Opening_Camera", 0.6f, "OpeningCameraOffset2");
+			Host.RegisterClipEvent("Opening_Camera", 0.8f, "PortalSound");
+			Host.RegisterClipEvent("Opening_Camera", 1f, "StartGame");
+		}
+
 		/// <summary>The Statistics Pane: connecting, unable, tiles, leaderboard and no-page panels; nine tiles; eight rows and the "no results" row.</summary>
 		static GameObject StatisticsPane()
 		{
