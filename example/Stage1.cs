@@ -350,6 +350,14 @@ public static class Stage1
 			d.confetti = d.coinParticles = d.badgeParticles = Resources.Load<GameObject>("Coins Pickup");
 			return g;
 		});
+		Host.RegisterAsset("Prefabs/Bonus Portal", () =>
+		{
+			GameObject g = Obj("Bonus Portal", null, 0, 0, typeof(SpriteRenderer), typeof(Animator), typeof(Portal));
+			g.GetComponent<Portal>().bonusPrefab = true;
+			Box(g, 1, 1);
+			Obj("Gift Glow", g.transform).SetActive(false);
+			return g;
+		});
 		Host.RegisterAsset("Prefabs/UFO", () => Obj("UFO", null, 0, 0, typeof(SpriteRenderer), typeof(PlayerFollower)));
 		Host.RegisterAsset("Prefabs/IAP", () =>
 		{

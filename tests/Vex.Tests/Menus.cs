@@ -33,6 +33,7 @@ namespace Vex.Tests
 				Label("Label", shop.transform, "Shop");
 				Label("Shop Notifications", UI("Notification", shop.transform, typeof(Image)).transform);
 				UI("Bottom Panel", canvas, typeof(Image));
+				UI("Back Button", canvas, typeof(Image), typeof(CanvasButton));
 				LevelManager lm = new GameObject("LevelManager").AddComponent<LevelManager>();
 				lm.onMenu = true;
 				lm.playerDead = false;
@@ -320,6 +321,45 @@ namespace Vex.Tests
 			Host.RegisterAsset("Prefabs/Marathon Window", () => GiftWindow("Marathon Window", true));
 			Host.RegisterAsset("Prefabs/Gift Found", () => GiftWindow("Gift Found", false));
 			Host.RegisterAsset("Prefabs/Statistics Pane", StatisticsPane);
+			Host.RegisterAsset("Prefabs/Daily Quests", () =>
+			{
+				GameObject g = UI("Daily Quests", null, typeof(Image));
+				DailyQuestScreen screen = g.AddComponent<DailyQuestScreen>();
+				screen.timePanel = UI("Time Panel", g.transform, typeof(Image));
+				screen.timer = Label("Timer", screen.timePanel.transform);
+				screen.rewardText = Label("Reward", g.transform);
+				for (int i = 0; i < 4; i++)
+				{
+					GameObject q = UI("Quest " + i, g.transform, typeof(Image));
+					DailyQuestUI ui = q.AddComponent<DailyQuestUI>();
+					ui.title = Label("Title", q.transform);
+					ui.desc = Label("Desc", q.transform);
+					ui.prize = Label("Prize", q.transform);
+					ui.rewardIcon = UI("Reward Icon", q.transform, typeof(Image)).GetComponent<Image>();
+					ui.badgeSprite = new Sprite { name = "Badge" };
+					ui.backdrop = q.GetComponent<Image>();
+					ui.icon = UI("Icon", q.transform, typeof(Image)).GetComponent<Image>();
+					ui.progress = UI("Progress", q.transform);
+					ui.progressBar = UI("Bar", ui.progress.transform, typeof(Image)).GetComponent<Image>();
+					ui.progressText = Label("Progress Text", ui.progress.transform);
+					ui.doneText = UI("Done", q.transform);
+					ui.tick = UI("Tick", q.transform, typeof(Image));
+				}
+				return g;
+			});
+			Host.RegisterAsset("Prefabs/Daily Bonus Screen", () =>
+			{
+				GameObject g = UI("Daily Bonus Screen", null, typeof(Image));
+				for (int day = 1; day <= 30; day++)
+				{
+					GameObject tile = UI("Tile" + day, g.transform, typeof(Image), typeof(DailyBonusTile));
+					UI("Day", tile.transform, typeof(Text));
+					UI("Icon", tile.transform, typeof(Image));
+					UI("Amount", tile.transform, typeof(Text));
+					UI("Tick", tile.transform, typeof(Image)).SetActive(false);
+				}
+				return g;
+			});
 			Host.RegisterAsset("Prefabs/Help Window", () =>
 			{
 				GameObject g = UI("Help Window", null, typeof(Image), typeof(Animator));

@@ -31,7 +31,6 @@ namespace Vex.Tests
 				tabs = Stage1.UI("Tabs", canvas, typeof(MainMenu)).GetComponent<MainMenu>();
 				tabs.tabs = new[] { Stage1.UI("Play Tab", tabs.transform).GetComponent<RectTransform>(), Stage1.UI("Shop Tab", tabs.transform).GetComponent<RectTransform>(), Stage1.UI("More Tab", tabs.transform).GetComponent<RectTransform>() };
 				tabs.background = Stage1.Obj("Menu Background", null).transform;
-				Stage1.UI("Back Button", canvas, typeof(Image), typeof(CanvasButton));
 				Stage1.UI("Characters", canvas, typeof(Image), typeof(CanvasButton));
 			});
 			Open("Main Menu");
