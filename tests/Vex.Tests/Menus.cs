@@ -228,7 +228,6 @@ namespace Vex.Tests
 					ButtonContainer grid = UI("Grid", chooser.characterContainers[i].transform, typeof(ButtonContainer)).GetComponent<ButtonContainer>();
 					grid.rarity = i;
 					grid.buttonPrefab = Resources.Load<GameObject>("Shop Button");
-					chooser.characterContainers[i].SetActive(false);
 				}
 				lm.respinButton = UI("Respin Button", canvas, typeof(Image));
 				Label("Coins Text", lm.respinButton.transform);
@@ -321,6 +320,24 @@ namespace Vex.Tests
 			Host.RegisterAsset("Prefabs/Marathon Window", () => GiftWindow("Marathon Window", true));
 			Host.RegisterAsset("Prefabs/Gift Found", () => GiftWindow("Gift Found", false));
 			Host.RegisterAsset("Prefabs/Statistics Pane", StatisticsPane);
+			Host.RegisterAsset("Prefabs/Options", () =>
+			{
+				GameObject g = UI("Options", null, typeof(Image));
+				GameObject panel = UI("Panel", g.transform);
+				GameObject buttons = UI("Buttons", panel.transform);
+				foreach (string option in new[] { "Power Saver Mode", "Audio", "Credits", "Facebook", "Google Play", "Restore Purchases", "Remove Ads", "Clear Save" })
+				{
+					GameObject b = UI(option, buttons.transform, typeof(Image), typeof(Animator));
+					OptionButton o = b.AddComponent<OptionButton>();
+					o.optionTitle = Label("Title", b.transform, option);
+					o.activeText = Label("Active", b.transform);
+					o.activeText.gameObject.AddComponent<Shadow>();
+					o.defaultColour = Color.white; o.offColour = Color.grey;
+					if (option == "Clear Save") o.timedProgress = UI("Hold", b.transform, typeof(Image)).GetComponent<Image>();
+				}
+				UI("Back Button Options", panel.transform, typeof(Image), typeof(CanvasButton));
+				return g;
+			});
 			Host.RegisterAsset("Prefabs/Daily Quests", () =>
 			{
 				GameObject g = UI("Daily Quests", null, typeof(Image));
