@@ -326,19 +326,7 @@ public static class Stage1
 			Label("Time", g.transform);
 			return g;
 		});
-		Host.RegisterAsset("Prefabs/Prize", () =>
-		{
-			GameObject g = UI("Prize", null, typeof(Prize));
-			Prize prize = g.GetComponent<Prize>();
-			prize.prizes = new GameObject[7];
-			for (int i = 0; i < prize.prizes.Length; i++)
-			{
-				prize.prizes[i] = UI("Prize " + i, g.transform);
-				Label("Prize", prize.prizes[i].transform);
-				prize.prizes[i].SetActive(false);
-			}
-			return g;
-		});
+		Host.RegisterAsset("Prefabs/Prize", () => PrizeObject("Prize", null).gameObject);
 		Host.RegisterAsset("Prefabs/Daily Quest Complete", () =>
 		{
 			GameObject g = UI("Daily Quest Complete", null, typeof(Image), typeof(Animator));
@@ -376,6 +364,20 @@ public static class Stage1
 		});
 		Host.RegisterAsset("Prefabs/Glow", () => UI("Glow", null, typeof(Image)));
 		Host.RegisterAsset("Prefabs/Tick Glow", () => UI("Tick Glow", null, typeof(Image)));
+	}
+
+	/// <summary>A Prize: one object per prize type (badges, coins, the five packs), the first two with their amount.</summary>
+	public static Prize PrizeObject(string name, Transform parent)
+	{
+		Prize prize = UI(name, parent, typeof(Prize)).GetComponent<Prize>();
+		prize.prizes = new GameObject[7];
+		for (int i = 0; i < prize.prizes.Length; i++)
+		{
+			prize.prizes[i] = UI("Prize " + i, prize.transform);
+			Label("Prize", prize.prizes[i].transform);
+			prize.prizes[i].SetActive(false);
+		}
+		return prize;
 	}
 
 	static GameObject Particles(string name, string child)

@@ -12,15 +12,13 @@ namespace Facebook.Unity
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
 	public interface IResult { string Error { get; } bool Cancelled { get; } }
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
-	public interface IShareResult : IResult { string PostId { get; } }
+	public interface ILoginResult : IResult { }
+	public interface IShareResult : IResult { }
 
 	class Result : ILoginResult, IShareResult
 	{
 		public string Error { get; set; }
 		public bool Cancelled { get; set; }
-		public AccessToken AccessToken { get; set; }
-		public string PostId { get; set; }
 	}
 
 	public class AccessToken
@@ -28,7 +26,6 @@ namespace Facebook.Unity
 		public static AccessToken CurrentAccessToken { get; internal set; }
 		public string UserId { get; internal set; }
 		public IEnumerable<string> Permissions { get; internal set; }
-		public string TokenString { get; internal set; }
 	}
 
 	public static class FB
@@ -56,17 +53,16 @@ namespace Facebook.Unity
 			AccessToken.CurrentAccessToken = new AccessToken
 			{
 				UserId = token?.UserId ?? "local-user",
-				Permissions = (token?.Permissions ?? Enumerable.Empty<string>()).Union(asked).ToList(),
-				TokenString = Guid.NewGuid().ToString("N")
+				Permissions = (token?.Permissions ?? Enumerable.Empty<string>()).Union(asked).ToList()
 			};
-			callback?.Invoke(new Result { AccessToken = AccessToken.CurrentAccessToken });
+			callback?.Invoke(new Result());
 		}
 		public static void LogOut() => AccessToken.CurrentAccessToken = null;
 
 		public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "", string linkDescription = "", Uri picture = null, string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
 		{
 			SharedLinks.Add(link?.ToString() ?? linkName);
-			callback?.Invoke(new Result { PostId = "local-post-" + SharedLinks.Count });
+			callback?.Invoke(new Result());
 		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null) => LoggedEvents.Add((logEvent, valueToSum));

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Instantiate: a deep copy of the hierarchy and its components, with every
 // reference that points inside the copied hierarchy re-pointed to the copy, as Unity does.
-// Script fields are copied as Unity serializes them (public or [SerializeField], not dictionaries).
+// Script fields are copied as Unity serializes them (public ones, not dictionaries).
 // A plain stand-in written for this project, not Unity.
 using System;
 using System.Collections;
@@ -68,7 +68,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (engineOwned.Contains(f.Name) && t.Assembly == engine) continue;
-					bool serialized = t.Assembly == engine || (f.IsPublic || f.IsDefined(typeof(SerializeField))) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly && !IsDictionary(f.FieldType);
+					bool serialized = t.Assembly == engine || f.IsPublic && !f.IsInitOnly && !IsDictionary(f.FieldType);
 					if (serialized) f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 			}

@@ -13,20 +13,17 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; } = 0.02f;
-		public static float unscaledDeltaTime { get; internal set; } = 0.02f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float time { get; internal set; }
 		public static float fixedTime { get; internal set; }
 		public static float timeSinceLevelLoad { get; internal set; }
 		public static float timeScale { get; set; } = 1;
-		public static int frameCount { get; internal set; }
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Error.WriteLine(message);
 		public static void Log(object message, Object context) => Console.Error.WriteLine(message);
-		public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
 		public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
@@ -64,7 +61,7 @@ namespace UnityEngine
 		// Art that nobody registered is a blank placeholder; prefabs and sounds that are missing are null, as in Unity.
 		static Object Blank(Type type, string path)
 		{
-			if (type == typeof(Sprite) || type == typeof(Font) || type == typeof(Texture2D))
+			if (type == typeof(Sprite) || type == typeof(Font))
 				return (Object)Activator.CreateInstance(type, true) is Object o ? Named(o, path) : null;
 			return null;
 		}
@@ -72,11 +69,9 @@ namespace UnityEngine
 	}
 
 	public class Sprite : Object { }
-	public class Texture2D : Object { }
 	public class Font : Object { }
 	public class AudioClip : Object { public float length = 1; }
-	public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
-	public class Material : Object { }
+	public class Shader : Object { }
 
 	public static class PlayerPrefs
 	{
@@ -96,14 +91,10 @@ namespace UnityEngine
 		static void Set(string key, string value) { values[key] = value; Save(); }
 		public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
 		public static void SetFloat(string key, float value) => Set(key, value.ToString("R", CultureInfo.InvariantCulture));
-		public static void SetString(string key, string value) => Set(key, value.Replace('\n', ' '));
 		public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out string v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : defaultValue;
 		public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out string v) ? v : defaultValue;
 		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void DeleteKey(string key) { values.Remove(key); Save(); }
 		public static void DeleteAll() { values.Clear(); Save(); }
-		public static void Save(bool _ = true) => Save();
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -135,23 +126,19 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysHeld = new HashSet<KeyCode>();
+		internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 		internal static bool mouseHeld, mouseDown, mouseUp;
 		public static Vector3 mousePosition { get; internal set; }
 		public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
-		public static bool GetKey(KeyCode key) => keysHeld.Contains(key) || keysDown.Contains(key);
 		public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
-		public static int touchCount => 0;
 	}
 
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5;
-		public bool orthographic = true;
 		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
 		public float aspect => (float)Screen.width / Screen.height;
 		public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>();
 		public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -178,13 +165,11 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 	public class LineRenderer : Renderer
 	{
 		internal readonly List<Vector3> points = new List<Vector3>();
 		public int positionCount { get => points.Count; set { while (points.Count < value) points.Add(Vector3.zero); if (points.Count > value) points.RemoveRange(value, points.Count - value); } }
-		public void SetVertexCount(int count) => positionCount = count;
 		public void SetPosition(int index, Vector3 position) { if (index >= positionCount) positionCount = index + 1; points[index] = position; }
 		public Vector3 GetPosition(int index) => points[index];
 	}
@@ -193,12 +178,10 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1, pitch = 1, time;
-		public bool loop, mute, playOnAwake;
+		public bool loop, mute;
 		public bool isPlaying { get; internal set; }
 		public void Play() { isPlaying = clip != null; time = 0; }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip c, float volumeScale = 1) { }
 		// Time passes for a playing source; a clip that is not looped ends.
 		internal void Advance(float dt)
 		{
@@ -207,14 +190,13 @@ namespace UnityEngine
 			if (time >= clip.length) { if (loop) time %= clip.length; else { isPlaying = false; time = 0; } }
 		}
 	}
-	public static class AudioListener { public static bool pause; public static float volume = 1; }
+	public static class AudioListener { public static bool pause; }
 
 	public struct AnimatorStateInfo
 	{
 		internal string state;
 		public float normalizedTime { get; internal set; }
 		public bool IsName(string name) => state == name || state.EndsWith("." + name);
-		public float length => 1;
 	}
 
 	public class Animator : Behaviour
@@ -243,9 +225,6 @@ namespace UnityEngine
 		public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
 		public void SetInteger(string name, int value) => parameters[name] = value;
 		public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-		public void SetFloat(string name, float value) => parameters[name] = value;
-		public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0;
-		public void SetTrigger(string name) => parameters[name] = true;
 		public void SetLayerWeight(int layer, float weight) => weights[layer] = weight;
 		public float GetLayerWeight(int layer) => weights.TryGetValue(layer, out float w) ? w : layer == 0 ? 1 : 0;
 		internal void Advance(float dt)
@@ -276,12 +255,10 @@ namespace UnityEngine
 		public bool loop = true, playOnAwake = true;
 		public bool isPlaying { get; internal set; }
 		public bool isPaused { get; internal set; }
-		public bool isStopped => !isPlaying && !isPaused;
 		public EmissionModule emission => new EmissionModule { system = this };
 		public void Play() { isPlaying = true; isPaused = false; foreach (ParticleSystem c in Children()) { c.isPlaying = true; c.isPaused = false; } }
 		public void Pause() { if (isPlaying) { isPlaying = false; isPaused = true; } foreach (ParticleSystem c in Children()) c.Pause2(); }
 		void Pause2() { if (isPlaying) { isPlaying = false; isPaused = true; } }
-		public void Stop() { isPlaying = false; isPaused = false; }
 		public void Clear() { time = 0; }
 		IEnumerable<ParticleSystem> Children() => gameObject.GetComponentsInChildren<ParticleSystem>().Where(p => p != this);
 		internal void Advance(float dt)
@@ -292,8 +269,8 @@ namespace UnityEngine
 		}
 	}
 
-	public class CanvasGroup : Component { public float alpha = 1; public bool interactable = true, blocksRaycasts = true; }
-	public class Canvas : Behaviour { public bool pixelPerfect; public Camera worldCamera; public string sortingLayerName = "Default"; public int sortingOrder; }
+	public class CanvasGroup : Component { public float alpha = 1; }
+	public class Canvas : Behaviour { public bool pixelPerfect; public Camera worldCamera; }
 
 	public struct LayerMask
 	{
@@ -308,15 +285,10 @@ namespace UnityEngine
 			names.Add(name);
 			return names.Count - 1;
 		}
-		public static int GetMask(params string[] layerNames) => layerNames.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
 	}
 
-	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tip) { } }
-	[AttributeUsage(AttributeTargets.Class)] public class RequireComponent : Attribute { public RequireComponent(Type t) { } }
 }
 
 namespace UnityEngine.SceneManagement

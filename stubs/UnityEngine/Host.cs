@@ -20,9 +20,9 @@ namespace UnityHost
 		{
 			World.Reset(); Physics2D.Reset();
 			scenes.Clear(); assets.Clear(); clipEvents.Clear(); Resources.loaded.Clear();
-			Time.time = Time.fixedTime = Time.timeSinceLevelLoad = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; Time.frameCount = 0;
+			Time.time = Time.fixedTime = Time.timeSinceLevelLoad = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f;
 			fixedAccumulated = 0;
-			Input.keysDown.Clear(); Input.keysHeld.Clear(); Input.mouseHeld = Input.mouseDown = Input.mouseUp = false; Input.mousePosition = Vector3.zero;
+			Input.keysDown.Clear(); Input.mouseHeld = Input.mouseDown = Input.mouseUp = false; Input.mousePosition = Vector3.zero;
 			Application.platformChoice = null; Application.quitRequested = false; Application.openedUrls.Clear(); Application.targetFrameRate = -1;
 			AudioListener.pause = false;
 			PlayerPrefs.Use(prefsFile);
@@ -65,7 +65,6 @@ namespace UnityHost
 		{
 			for (int f = 0; f < frames && !Application.quitRequested; f++)
 			{
-				Time.unscaledDeltaTime = frameTime;
 				float dt = frameTime * Time.timeScale;
 				World.StartPending();
 				fixedAccumulated += dt;
@@ -96,7 +95,6 @@ namespace UnityHost
 				Physics2D.Visibility();
 				World.EndOfFrame();
 				Input.keysDown.Clear(); Input.mouseDown = Input.mouseUp = false;
-				Time.frameCount++;
 			}
 		}
 		/// <summary>Steps frames until the given number of seconds of unscaled time have passed.</summary>

@@ -55,9 +55,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type) => owner.GetComponent(type);
 		public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
-		public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
 		public T[] GetComponents<T>() => owner.GetComponents<T>();
-		public bool CompareTag(string t) => owner.tag == t;
 	}
 
 	public class Behaviour : Component
@@ -73,7 +71,6 @@ namespace UnityEngine
 				if (owner != null && owner.activeInHierarchy && this is MonoBehaviour m && m.awoken) World.Send(this, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled => isEnabled && owner != null && owner.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -113,7 +110,6 @@ namespace UnityEngine
 		public Transform transform => transformComponent;
 		public bool activeSelf => isActive;
 		public bool activeInHierarchy => isActive && !destroyed && (transformComponent.parentTransform == null || transformComponent.parentTransform.owner.activeInHierarchy);
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -176,7 +172,6 @@ namespace UnityEngine
 			return World.objects.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
 		}
 		public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => World.objects.Where(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
 	}
 
@@ -204,7 +199,6 @@ namespace UnityEngine
 			return children.FirstOrDefault(c => c.owner.name == name && !c.owner.destroyed);
 		}
 		public Transform FindChild(string name) => Find(name);
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -232,7 +226,6 @@ namespace UnityEngine
 			list.Remove(this);
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
-		public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
 
 		public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 		internal float worldAngle
@@ -258,16 +251,12 @@ namespace UnityEngine
 		public Quaternion localRotation { get => Quaternion.Euler(0, 0, localAngle); set => localAngle = value.eulerAngles.z; }
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => worldAngle = value.z; }
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localAngle = value.z; }
-		public Vector3 up => Quaternion.Euler(0, 0, worldAngle) * Vector3.up;
-		public Vector3 right => Quaternion.Euler(0, 0, worldAngle) * Vector3.right;
 		public void Rotate(Vector3 eulers) => localAngle += eulers.z;
 		public void Rotate(float x, float y, float z) => localAngle += z;
-		public void Translate(Vector3 v) => position += v;
 	}
 
 	public sealed class RectTransform : Transform
 	{
-		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 	}
 }

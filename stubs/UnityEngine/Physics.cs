@@ -18,7 +18,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 		public override Bounds bounds
 		{
 			get
@@ -32,21 +32,17 @@ namespace UnityEngine
 
 	public class Rigidbody2D : Component
 	{
+		// Forces are not simulated: a push is kept as velocity, which nothing applies.
 		public Vector2 velocity;
-		public float angularVelocity, gravityScale = 1, mass = 1;
-		public bool isKinematic;
+		public float angularVelocity;
 		public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-		public void AddForce(Vector2 force) => velocity += force / mass;
-		public void AddForceAtPosition(Vector2 force, Vector2 position) => velocity += force / mass;
-		public void MovePosition(Vector2 p) => position = p;
+		public void AddForceAtPosition(Vector2 force, Vector2 position) => velocity += force;
 	}
 
 	public class Collision2D
 	{
-		public Collider2D collider { get; internal set; }
-		public Collider2D otherCollider { get; internal set; }
-		public Rigidbody2D rigidbody => collider.attachedRigidbody;
-		public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
+		internal Collider2D collider;
+		public GameObject gameObject => collider.attachedRigidbody != null ? collider.attachedRigidbody.gameObject : collider.gameObject;
 		public Transform transform => gameObject.transform;
 	}
 
@@ -54,9 +50,6 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get; internal set; }
 		public Vector2 point { get; internal set; }
-		public float distance { get; internal set; }
-		public Transform transform => collider?.transform;
-		public static implicit operator bool(RaycastHit2D h) => h.collider != null;
 	}
 
 	public static class Physics2D
@@ -97,7 +90,7 @@ namespace UnityEngine
 		static void Deliver(BoxCollider2D self, BoxCollider2D other, bool trigger, string phase)
 		{
 			if (Object.Dead(self)) return;
-			object arg = trigger ? (object)other : new Collision2D { collider = other, otherCollider = self };
+			object arg = trigger ? (object)other : new Collision2D { collider = other };
 			string message = (trigger ? "OnTrigger" : "OnCollision") + phase + "2D";
 			World.SendToObject(self.gameObject, message, arg);
 			Rigidbody2D body = self.attachedRigidbody;
@@ -115,7 +108,7 @@ namespace UnityEngine
 			{
 				if ((layerMask & 1 << c.gameObject.layer) == 0) continue;
 				float t = Enter(c.bounds, origin, d);
-				if (t >= 0 && t <= distance && t < nearest) { nearest = t; best = new RaycastHit2D { collider = c, point = origin + d * t, distance = t }; }
+				if (t >= 0 && t <= distance && t < nearest) { nearest = t; best = new RaycastHit2D { collider = c, point = origin + d * t }; }
 			}
 			return best;
 		}

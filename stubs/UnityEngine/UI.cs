@@ -5,25 +5,21 @@ namespace UnityEngine.UI
 	public class Graphic : Behaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 	}
-	public class MaskableGraphic : Graphic { }
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public string text = "";
 		public Font font;
 		public int fontSize = 14;
 	}
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public Sprite sprite;
 		public float fillAmount = 1;
-		public bool preserveAspect;
 		public void SetNativeSize() { }
 	}
 	public class Shadow : Behaviour
 	{
 		public Color effectColor = new Color(0, 0, 0, 0.5f);
-		public Vector2 effectDistance = new Vector2(1, -1);
 	}
 }

@@ -192,7 +192,7 @@ namespace Vex.Tests
 			for (int i = 0; i < 150; i++)
 			{
 				Host.Step();
-				float z = Mathf.DeltaAngle(0, cannon.transform.eulerAngles.z);
+				float z = cannon.transform.eulerAngles.z > 180 ? cannon.transform.eulerAngles.z - 360 : cannon.transform.eulerAngles.z;
 				min = Math.Min(min, z); max = Math.Max(max, z);
 			}
 			Assert.InRange(min, -48, -44);

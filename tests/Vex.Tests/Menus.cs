@@ -147,10 +147,7 @@ namespace Vex.Tests
 				Label("Label", bonus.transform, "Daily Bonus");
 				UI("Icon", bonus.transform, typeof(Image));
 				UI("Claimed", bonus.transform, typeof(Image));
-				GameObject today = UI("Today", bonus.transform, typeof(Prize));
-				Prize prize = today.GetComponent<Prize>();
-				prize.prizes = new GameObject[7];
-				for (int i = 0; i < 7; i++) { prize.prizes[i] = UI("Prize " + i, today.transform); Label("Prize", prize.prizes[i].transform); prize.prizes[i].SetActive(false); }
+				PrizeObject("Today", bonus.transform);
 				lm.dailyBonusButton = bonus;
 				GameObject facebook = UI("Facebook Button", canvas, typeof(Image));
 				Label("Log In", facebook.transform, "Log in");
@@ -400,14 +397,7 @@ namespace Vex.Tests
 			daily.SetActive(false);
 			GiftFoundWindow w = g.AddComponent<GiftFoundWindow>();
 			w.marathonWindow = marathon;
-			w.prize = UI("Prize", g.transform, typeof(Prize)).GetComponent<Prize>();
-			w.prize.prizes = new GameObject[7];
-			for (int i = 0; i < 7; i++)
-			{
-				w.prize.prizes[i] = UI("Prize " + i, w.prize.transform);
-				Label("Prize", w.prize.prizes[i].transform);
-				w.prize.prizes[i].SetActive(false);
-			}
+			w.prize = PrizeObject("Prize", g.transform);
 			Label("Title", g.transform, "Gift Found!");
 			UI("Ray", g.transform, typeof(Image));
 			UI("Glow", g.transform, typeof(Image));
