@@ -145,6 +145,9 @@ public static class Stage1
 			UI("Glow", star.transform, typeof(Image));
 			sw.checks[i] = UI("Tick" + (i + 1), w, typeof(Image));
 		}
+		// A bonus stage's scene holds the no-deaths multiplier that StageWindow.Start adds on the others
+		if (Host.SceneName == "Bonus Stage I" || Host.SceneName == "The Vexation")
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/No deaths multiplier"), w.Find("Star3")).name = "No deaths multiplier";
 		for (int i = 0; i < sw.skulls.Length; i++) sw.skulls[i] = UI("Skull" + i, w, typeof(Image)).GetComponent<Image>();
 		sw.deaths = Label("Deaths", w);
 		sw.coins = Label("Coins", w);
@@ -397,5 +400,7 @@ public static class Stage1
 		Host.RegisterClipEvent("No_Deaths_Success_Check", 1, "noDeathDone");
 		Host.RegisterClipEvent("Player_Run", 0.25f, "SoundFX_Footstep");
 		Host.RegisterClipEvent("Player_Run", 0.75f, "SoundFX_Footstep");
+		Host.RegisterClipEndingInactive("Portal_Shrink");
+		Host.RegisterClipEndingInactive("Daily Quest Complete Exit");
 	}
 }

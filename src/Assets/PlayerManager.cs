@@ -488,6 +488,8 @@ public class PlayerManager : MonoBehaviour {
 		PlayerPrefs.SetInt ("commonPacks", commonPacks);
 		PlayerPrefs.SetInt ("uncommonPacks", uncommonPacks);
 		PlayerPrefs.SetInt ("rarePacks", rarePacks);
+		PlayerPrefs.SetInt ("ultraRarePacks", ultraRarePacks);
+		PlayerPrefs.SetInt ("legendaryPacks", legendaryPacks);
 		PlayerPrefs.SetInt ("todoList", todoList);
 		PlayerPrefs.SetInt ("facebookActive", facebookActive);
 		PlayerPrefs.SetInt ("adFree", adFree);
@@ -612,6 +614,8 @@ public class PlayerManager : MonoBehaviour {
 		PlayerManager.commonPacks = PlayerPrefs.GetInt("commonPacks");
 		PlayerManager.uncommonPacks = PlayerPrefs.GetInt("uncommonPacks");
 		PlayerManager.rarePacks = PlayerPrefs.GetInt("rarePacks");
+		PlayerManager.ultraRarePacks = PlayerPrefs.GetInt("ultraRarePacks");
+		PlayerManager.legendaryPacks = PlayerPrefs.GetInt("legendaryPacks");
 		
 		PlayerManager.skin = PlayerPrefs.GetInt ("skin");
 		PlayerManager.todoList = PlayerPrefs.GetInt ("todoList");
@@ -721,7 +725,7 @@ public class PlayerManager : MonoBehaviour {
 			}
 			else if(endDay > 364){
 				//New year
-				if(364 + DateTime.Today.DayOfYear > endDay){
+				if(DateTime.Today.DayOfYear < startDay && 364 + DateTime.Today.DayOfYear > endDay){
 					currentBonus = 0;
 					startDay = -1;
 					Debug.Log ("New bonus session 102");

@@ -37,10 +37,10 @@ public class TrackingCamera : MonoBehaviour
 				transform.position = Vector3.SmoothDamp (transform.position, TargetPosition (), ref velocity, damping);
 		}
 
-		//Offset in front of the player, flipped by the way it is facing
+		//Offset in front of the player, flipped by the way it is facing (also while it rides a cannon or pole)
 		Vector3 TargetPosition ()
 		{
-				Player player = target.GetComponent<Player> ();
+				Player player = target.GetComponentInChildren<Player> ();
 				int direction = player != null ? player.direction : 1;
 				return new Vector3 (target.position.x + cameraOffset3.x * direction, target.position.y + cameraOffset3.y, cameraOffset3.z);
 		}

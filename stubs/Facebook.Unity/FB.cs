@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): init, a local sign-in with the asked
-// permissions, log out, feed share and app events, all on this machine. A plain stand-in written
-// for this project, not the Facebook SDK: nothing reaches Facebook.
+// permissions (answered on the next frame, as the SDK answers after its dialog), log out, feed share
+// and app events, all on this machine. A plain stand-in written for this project, not the Facebook
+// SDK: nothing reaches Facebook.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +33,8 @@ namespace Facebook.Unity
 	{
 		/// <summary>App events logged, in order (name and value).</summary>
 		public static readonly List<(string name, float? value)> LoggedEvents = new List<(string, float?)>();
-		public static readonly List<string> SharedLinks = new List<string>();
+		/// <summary>Feed shares, in order, with all they were given.</summary>
+		public static readonly List<(Uri link, string name, string caption, string description)> Shares = new List<(Uri, string, string, string)>();
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
@@ -49,25 +51,28 @@ namespace Facebook.Unity
 		{
 			if (!IsInitialized) throw new InvalidOperationException("Facebook object is not yet loaded. Did you call FB.Init()?");
 			List<string> asked = (permissions ?? Enumerable.Empty<string>()).ToList();
-			AccessToken token = AccessToken.CurrentAccessToken;
-			AccessToken.CurrentAccessToken = new AccessToken
+			UnityEngine.World.AnswerLater(0, () =>
 			{
-				UserId = token?.UserId ?? "local-user",
-				Permissions = (token?.Permissions ?? Enumerable.Empty<string>()).Union(asked).ToList()
-			};
-			callback?.Invoke(new Result());
+				AccessToken token = AccessToken.CurrentAccessToken;
+				AccessToken.CurrentAccessToken = new AccessToken
+				{
+					UserId = token?.UserId ?? "local-user",
+					Permissions = (token?.Permissions ?? Enumerable.Empty<string>()).Union(asked).ToList()
+				};
+				callback?.Invoke(new Result());
+			});
 		}
 		public static void LogOut() => AccessToken.CurrentAccessToken = null;
 
 		public static void FeedShare(string toId = "", Uri link = null, string linkName = "", string linkCaption = "", string linkDescription = "", Uri picture = null, string mediaSource = "", FacebookDelegate<IShareResult> callback = null)
 		{
-			SharedLinks.Add(link?.ToString() ?? linkName);
+			Shares.Add((link, linkName, linkCaption, linkDescription));
 			callback?.Invoke(new Result());
 		}
 
 		public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null) => LoggedEvents.Add((logEvent, valueToSum));
 
 		/// <summary>Back to a fresh install: not initialised, logged out, nothing recorded.</summary>
-		public static void ResetStandIn() { IsInitialized = false; AccessToken.CurrentAccessToken = null; LoggedEvents.Clear(); SharedLinks.Clear(); }
+		public static void ResetStandIn() { IsInitialized = false; AccessToken.CurrentAccessToken = null; LoggedEvents.Clear(); Shares.Clear(); }
 	}
 }

@@ -256,7 +256,9 @@ namespace UnityEngine
 		public bool isPlaying { get; internal set; }
 		public bool isPaused { get; internal set; }
 		public EmissionModule emission => new EmissionModule { system = this };
-		public void Play() { isPlaying = true; isPaused = false; foreach (ParticleSystem c in Children()) { c.isPlaying = true; c.isPaused = false; } }
+		public void Play() { Play2(); foreach (ParticleSystem c in Children()) c.Play2(); }
+		// A system that has finished (stopped, not paused) starts over.
+		void Play2() { if (!isPlaying && !isPaused) time = 0; isPlaying = true; isPaused = false; }
 		public void Pause() { if (isPlaying) { isPlaying = false; isPaused = true; } foreach (ParticleSystem c in Children()) c.Pause2(); }
 		void Pause2() { if (isPlaying) { isPlaying = false; isPaused = true; } }
 		public void Clear() { time = 0; }
@@ -265,7 +267,7 @@ namespace UnityEngine
 		{
 			if (!isPlaying) return;
 			time += dt;
-			if (time >= duration + startDelay) { if (loop) time -= duration; else { time = 0; isPlaying = false; } }
+			if (time >= duration + startDelay) { if (loop) time -= duration; else { time = duration + startDelay; isPlaying = false; } }
 		}
 	}
 

@@ -1,6 +1,7 @@
 // The host's controls over the engine stand-in: what Unity's player and editor would do here.
-// Register scenes, prefabs and other assets, and animation-clip events; choose the PlayerPrefs
-// file and the platform; feed input; step frames; reset everything. Not part of Unity's API.
+// Register scenes, prefabs and other assets, animation-clip events and clips that leave their
+// object inactive; choose the PlayerPrefs file and the platform; feed input; step frames; reset
+// everything. Not part of Unity's API.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,13 +14,14 @@ namespace UnityHost
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Func<UnityEngine.Object>> assets = new Dictionary<string, Func<UnityEngine.Object>>();
 		static readonly Dictionary<string, List<(float time, string method, object arg)>> clipEvents = new Dictionary<string, List<(float, string, object)>>();
+		static readonly HashSet<string> clipsEndingInactive = new HashSet<string>();
 		static float fixedAccumulated;
 
 		/// <summary>Forgets every object, scene, asset, clip event, input and timer, and sets time back to zero.</summary>
 		public static void Reset(string prefsFile = null)
 		{
 			World.Reset(); Physics2D.Reset();
-			scenes.Clear(); assets.Clear(); clipEvents.Clear(); Resources.loaded.Clear();
+			scenes.Clear(); assets.Clear(); clipEvents.Clear(); clipsEndingInactive.Clear(); Resources.loaded.Clear();
 			Time.time = Time.fixedTime = Time.timeSinceLevelLoad = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f;
 			fixedAccumulated = 0;
 			Input.keysDown.Clear(); Input.mouseHeld = Input.mouseDown = Input.mouseUp = false; Input.mousePosition = Vector3.zero;
@@ -37,6 +39,8 @@ namespace UnityHost
 			if (!clipEvents.TryGetValue(state, out var list)) clipEvents[state] = list = new List<(float, string, object)>();
 			if (!list.Contains((time, method, arg))) list.Add((time, method, arg));
 		}
+		/// <summary>A clip that keys its object's active state off: the object is left inactive when the state's time reaches its end.</summary>
+		public static void RegisterClipEndingInactive(string state) => clipsEndingInactive.Add(state);
 		public static void UsePrefsFile(string path) => PlayerPrefs.Use(path);
 		public static void SetPlatform(RuntimePlatform platform) => Application.platformChoice = platform;
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
@@ -60,12 +64,14 @@ namespace UnityHost
 			Input.mouseHeld = held;
 		}
 
-		/// <summary>Runs frames of the player loop: fixed steps with physics, Start, Update, Invoke timers, animation, end of frame.</summary>
+		/// <summary>Runs frames of the player loop: SDK answers due, fixed steps with physics, Start, Update, Invoke timers, animation, end of frame.</summary>
 		public static void Step(int frames = 1, float frameTime = 0.02f)
 		{
 			for (int f = 0; f < frames && !Application.quitRequested; f++)
 			{
 				float dt = frameTime * Time.timeScale;
+				World.unscaledTime += frameTime;
+				World.RunAnswers();
 				World.StartPending();
 				fixedAccumulated += dt;
 				while (fixedAccumulated >= Time.fixedDeltaTime - 1e-6f)
@@ -102,9 +108,11 @@ namespace UnityHost
 
 		internal static void FireClipEvents(Animator animator, string state, float before, float after)
 		{
-			if (!clipEvents.TryGetValue(state, out var list) || animator.owner == null || animator.owner.asset) return;
-			foreach (var e in list.ToList())
-				if (e.time > before && e.time <= after && !animator.destroyed) World.SendToObject(animator.gameObject, e.method, e.arg);
+			if (animator.owner == null || animator.owner.asset) return;
+			if (clipEvents.TryGetValue(state, out var list))
+				foreach (var e in list.ToList())
+					if (e.time > before && e.time <= after && !animator.destroyed) World.SendToObject(animator.gameObject, e.method, e.arg);
+			if (before < 1 && after >= 1 && clipsEndingInactive.Contains(state) && !animator.destroyed) animator.gameObject.SetActive(false);
 		}
 	}
 }

@@ -20,10 +20,13 @@ namespace UnityEngine
 		static readonly List<Timer> timers = new List<Timer>();
 		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		internal static readonly List<Exception> errors = new List<Exception>();
+		// What outside code (an SDK) answers after its call has returned, on a later frame; unscaled seconds.
+		static readonly List<(float at, Action answer)> answers = new List<(float, Action)>();
+		internal static float unscaledTime;
 
 		internal static void Reset()
 		{
-			objects.Clear(); doomed.Clear(); timers.Clear(); errors.Clear();
+			objects.Clear(); doomed.Clear(); timers.Clear(); errors.Clear(); answers.Clear(); unscaledTime = 0;
 			sceneName = ""; pendingScene = null; buildingAsset = loadingScene = false;
 		}
 
@@ -129,6 +132,17 @@ namespace UnityEngine
 				if (t.target == null) { timers.Remove(t); continue; }
 				if (t.repeat > 0) t.at += t.repeat; else timers.Remove(t);
 				if (t.target.owner.activeInHierarchy || t.repeat <= 0) Send(t.target, t.method);
+			}
+		}
+
+		internal static void AnswerLater(float seconds, Action answer) => answers.Add((unscaledTime + seconds, answer));
+		internal static void RunAnswers()
+		{
+			foreach (var a in answers.Where(a => a.at <= unscaledTime + 1e-5f).ToList())
+			{
+				answers.Remove(a);
+				try { a.answer(); }
+				catch (Exception e) { errors.Add(e); Debug.LogError(e.GetType().Name + " in an answer: " + e.Message); }
 			}
 		}
 

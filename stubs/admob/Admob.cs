@@ -1,6 +1,7 @@
 // Stand-in for the admob Unity plugin (namespace admob): interstitial and rewarded-video ads.
-// A load fills at once; showing an ad raises the events a real one raises. A plain stand-in
-// written for this project, not Google's SDK: no ad network is reached and nothing is shown.
+// A load fills at once; showing an ad raises the events a real one raises (a rewarded video
+// starts when shown, and rewards and closes once it has played, on a later frame). A plain
+// stand-in written for this project, not Google's SDK: no ad network is reached and nothing is shown.
 using System.Collections.Generic;
 
 namespace admob
@@ -23,6 +24,7 @@ namespace admob
 		public event AdmobEventHandler interstitialEventHandler, rewardedVideoEventHandler;
 		bool interstitialLoaded, rewardedLoaded;
 		public string interstitialUnit, bannerUnit;
+		const float VideoSeconds = 1;
 		public readonly List<string> Shown = new List<string>();
 		public readonly List<string> RemovedBanners = new List<string>();
 
@@ -47,8 +49,11 @@ namespace admob
 			rewardedLoaded = false;
 			Shown.Add("rewarded");
 			rewardedVideoEventHandler?.Invoke(AdmobEvent.onRewardedVideoStarted, "");
-			rewardedVideoEventHandler?.Invoke(AdmobEvent.onRewarded, "");
-			rewardedVideoEventHandler?.Invoke(AdmobEvent.onAdClosed, "");
+			UnityEngine.World.AnswerLater(VideoSeconds, () =>
+			{
+				rewardedVideoEventHandler?.Invoke(AdmobEvent.onRewarded, "");
+				rewardedVideoEventHandler?.Invoke(AdmobEvent.onAdClosed, "");
+			});
 		}
 
 		public void removeBanner(string name) => RemovedBanners.Add(name);

@@ -26,7 +26,6 @@ namespace Vex.Tests
 		[Fact]
 		public void J5_ThreeLivesThenOutOfLivesGivesTheStarsOfTheBestProgress_KeepsItAndBanksTheCoins()
 		{
-			scriptErrorsExpected = true; // the bonus window has no no-deaths multiplier: its check throws, as in Unity
 			LevelManager lm = StartBonus("Bonus Stage I", 24);
 			GameObject bar = GameObject.Find("Marathon Bar");
 			Assert.NotNull(bar);
@@ -45,12 +44,14 @@ namespace Vex.Tests
 			Assert.Equal(lm.coins, PlayerManager.coins);
 			Assert.Equal(best, PlayerPrefs.GetInt("bonusLevel0Score"));
 			Assert.Equal(1, PlayerPrefs.GetInt("bonusLevel0Stars"));
+			Assert.True(RunUntil(() => lm.completeWindow.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Stage Summary Buttons"), 5));
+			Assert.Equal("x10", NoDeathsMultiplier.instance.prize.text);
+			Assert.False(NoDeathsMultiplier.instance.success);
 		}
 
 		[Fact]
 		public void SeventyFivePercentGivesTwoStars_FinishingTheVexationGivesThreeAndItsHiddenCharacter()
 		{
-			scriptErrorsExpected = true;
 			LevelManager lm = StartBonus("The Vexation", 31);
 			Assert.True(RunUntil(() => lm.livesRemaining == 0, 16));
 			Assert.Equal(2, PlayerManager.bonusLevelStars[1]);
@@ -62,6 +63,9 @@ namespace Vex.Tests
 			Assert.Equal(3, PlayerManager.bonusLevelStars[1]);
 			Assert.Equal(3, lm.livesRemaining);
 			Assert.Equal("Great job!", lm.completeWindow.transform.Find("Name").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(RunUntil(() => lm.completeWindow.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Stage Summary Buttons"), 3));
+			Assert.Equal("x25", NoDeathsMultiplier.instance.prize.text);
+			Assert.True(NoDeathsMultiplier.instance.success);
 
 			Assert.False(PlayerManager.skinsUnlocked[75]);
 			Restart();

@@ -182,6 +182,7 @@ namespace Vex.Tests
 			LevelManager lm = Course(stage =>
 			{
 				cannon = Item(stage, "Cannon", 6, 1, 0.6f, 1.5f, typeof(Cannon), typeof(Animator)).GetComponent<Cannon>();
+				cannon.cameraOffset = new Vector2(-3, 1);
 				cannon.ps = Stage1.Obj("Smoke", cannon.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 				cannon.firePS = new[] { Stage1.Obj("Blast", cannon.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
 			});
@@ -197,6 +198,7 @@ namespace Vex.Tests
 			}
 			Assert.InRange(min, -48, -44);
 			Assert.InRange(max, 44, 48);
+			Assert.InRange(Camera.main.transform.position.x, 2.5f, 3.5f); // leads to the left of the cannon
 
 			Host.PressKey(KeyCode.UpArrow);
 			Host.Step();

@@ -61,6 +61,8 @@ namespace Vex.Tests
 			Menus.StageSelect();
 			Host.LoadScene("Stage Select");
 			Host.Step();
+			Assert.Null(GameObject.Find("Quest Notifications"));
+			Assert.NotNull(GameObject.Find("Quests Button"));
 			LevelManager.instance.CallDailyQuests();
 			Host.Step(2);
 			GameObject screen = GameObject.Find("Daily Quests");
@@ -117,14 +119,16 @@ namespace Vex.Tests
 			Assert.False(screen.transform.Find("Tile2").GetChild(3).gameObject.activeSelf);
 
 			LevelManager.instance.BackButton();
-			Host.Step();
-			UnityEngine.Object.Destroy(gift.gameObject);
-			Host.Step();
+			Assert.True(RunUntil(() => GameObject.Find("Gift Found") == null, 1.5f));
 			LevelManager.instance.CallDailyBonus();
 			Host.Step();
 			Assert.Null(GameObject.Find("Gift Found"));
 			Assert.NotNull(GameObject.Find("Daily Bonus Screen"));
 			Assert.Equal(150, PlayerManager.coins);
+
+			Restart();
+			PlayerManager.LoadGame();
+			Assert.Equal((1, DateTime.Today.DayOfYear), (PlayerManager.currentBonus, PlayerManager.startDay));
 		}
 
 		[Theory]

@@ -55,6 +55,11 @@ namespace Vex.Tests
 			Assert.Equal(0, lm.deaths);
 			Assert.True(RunUntil(() => !lm.playerDead, 3));
 			Assert.InRange(lm.player.transform.position.x, 0, 2);
+			Assert.True(RunUntil(() => lm.player.transform.position.x > 6.5f, 3));
+			Host.PressKey(KeyCode.UpArrow);
+			Host.Run(1);
+			Assert.False(LevelManager.gamePaused);
+			Assert.True(lm.player.transform.position.x > 8.5f);
 
 			lm.ReloadScene();
 			Assert.True(RunUntil(() => LevelManager.instance != lm && LevelManager.instance.player != null, 3));
@@ -70,12 +75,13 @@ namespace Vex.Tests
 			Assert.Equal((4, 1), (gift.prize.prize, gift.prize.amount));
 			gift.ClaimRewardDouble();
 			Assert.NotNull(GameObject.Find("Ad Loading"));
-			Assert.True(RunUntil(() => PlayerManager.rarePacks == 2, 1));
+			Assert.True(RunUntil(() => AudioManager.instance.mute, 0.5f));
+			Assert.True(RunUntil(() => PlayerManager.rarePacks == 2, 2));
 			Assert.Contains("rewarded", admob.Admob.Instance().Shown);
 			Assert.True(PlayerManager.prizesFound[5]);
+			Host.Step(2);
 			Assert.False(AudioManager.instance.mute);
 			Assert.Equal(1, AudioManager.instance.backgroundTrack.volume);
-			Host.Step();
 			Assert.Null(GameObject.Find("Ad Loading"));
 		}
 

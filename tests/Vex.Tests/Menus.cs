@@ -27,7 +27,7 @@ namespace Vex.Tests
 				UI("Loading", transition.transform, typeof(CanvasGroup));
 				transition.SetActive(false);
 				GameObject quests = UI("Quests Button", canvas, typeof(Image));
-				Label("Quest Notifications", quests.transform);
+				Label("Quest Notifications", UI("Notification", quests.transform, typeof(Image)).transform);
 				GameObject shop = UI("Shop Button", canvas, typeof(Image), typeof(Animator));
 				UI("Icon", shop.transform, typeof(Image));
 				Label("Label", shop.transform, "Shop");
@@ -156,6 +156,7 @@ namespace Vex.Tests
 				Label("Story Progress Text", canvas);
 				UI("Story Progress Bar", canvas, typeof(Image));
 				Label("Character Progress", canvas);
+				SlotItemObject("Character Preview", false).transform.SetParent(UI("Story Mode", canvas).transform, false);
 				extra?.Invoke(canvas, lm);
 			});
 		}
@@ -231,6 +232,8 @@ namespace Vex.Tests
 				Label("Off", UI("Respin Notification", lm.respinButton.transform, typeof(Image)).transform);
 				lm.respinButton.SetActive(false);
 			});
+			Host.RegisterClipEvent("Slot_Exit", 1, "DestroyThis");
+			Host.RegisterClipEvent("Slot_Item_Win", 0.5f, "SlotWin");
 		}
 
 		// A character in a slot: frame, name, and the ten body parts dressed from the skin's sheet

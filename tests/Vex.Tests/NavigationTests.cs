@@ -20,10 +20,12 @@ namespace Vex.Tests
 		[Fact]
 		public void J17_MainMenuShowsProgressAndTheDailyBonus_PlayOpensTheModesOrTheOpeningScene_TabsSnap_ButtonsNavigate()
 		{
+			PlayerManager.LoadGame(); // opened before: this launch loads the save
 			PlayerManager.levelsComplete[0] = true;
 			PlayerManager.levelStarsGot[0][0] = true;
 			PlayerManager.skinsUnlocked[3] = true;
 			PlayerManager.TotalStars();
+			PlayerManager.SaveGame();
 			MainMenu tabs = null;
 			Menus.MainMenu((canvas, lm) =>
 			{
@@ -34,6 +36,7 @@ namespace Vex.Tests
 				Stage1.UI("Characters", canvas, typeof(Image), typeof(CanvasButton));
 			});
 			Open("Main Menu");
+			Assert.True(RunUntil(() => GameObject.Find("Canvas").GetComponent<Animator>().speed == 1, 8)); // the launch's loading screen ends
 			float progress = 1 / ((36 + 2) * 3f + 28 + 9);
 			Assert.Equal(Mathf.RoundToInt(progress * 100) + "%", GameObject.Find("Story Progress Text").GetComponent<Text>().text);
 			Assert.Equal(progress, GameObject.Find("Story Progress Bar").GetComponent<Image>().fillAmount, 3);
@@ -136,12 +139,15 @@ namespace Vex.Tests
 				LevelManager.instance.CallHelp("bonus");
 				Assert.Equal(window, GameObject.Find("Help Window"));
 
+				Host.Step();
 				window.GetComponent<GiftFoundWindow>().CloseWindow();
 				Assert.False(LevelManager.gamePaused);
-				UnityEngine.Object.Destroy(window);
-				Host.Step();
+				Assert.True(RunUntil(() => GameObject.Find("Help Window") == null, 1.5f));
 			}
 			Assert.Contains("defaultBanner", admob.Admob.Instance().RemovedBanners);
+			Menus.MainMenu();
+			LevelManager.instance.GotoSceneInstant("Main Menu");
+			Assert.True(Reached("Main Menu"));
 		}
 	}
 }

@@ -23,6 +23,7 @@ namespace Vex.Tests
 			PlayerManager.skinsUnlocked[7] = true;
 			PlayerManager.prizesFound[3] = true;
 			PlayerManager.quests[1].dailyProgress = 120;
+			PlayerManager.commonPacks = 1; PlayerManager.uncommonPacks = 2; PlayerManager.rarePacks = 3; PlayerManager.ultraRarePacks = 4; PlayerManager.legendaryPacks = 5;
 			PlayerManager.SaveGame();
 
 			Restart();
@@ -36,6 +37,7 @@ namespace Vex.Tests
 			Assert.True(PlayerManager.skinsUnlocked[7]);
 			Assert.True(PlayerManager.prizesFound[3]);
 			Assert.Equal(120, PlayerManager.quests[1].dailyProgress);
+			Assert.Equal(new[] { 1, 2, 3, 4, 5 }, new[] { PlayerManager.commonPacks, PlayerManager.uncommonPacks, PlayerManager.rarePacks, PlayerManager.ultraRarePacks, PlayerManager.legendaryPacks });
 			Assert.Equal(new[] { 0, 1, 2, 3 }, PlayerManager.dailyQuests);
 
 			PlayerManager.ClearSave();

@@ -36,7 +36,7 @@ namespace Vex.Tests
 		[Fact]
 		public void J11_APackBoughtWithCoinsSpinsANewCharacter_WhichCanBeEquipped_TheGridSelectsIt_AndBackLeavesTheMachineThenTheShop()
 		{
-			PlayerManager.coins = 300;
+			PlayerManager.coins = 400;
 			PlayerManager.lastScene = "Main Menu";
 			Menus.MainMenu();
 			LevelManager lm = OpenShop();
@@ -44,7 +44,7 @@ namespace Vex.Tests
 			Assert.Equal("0/" + PlayerManager.CharactersInTier(1), GameObject.Find("Uncommon Button").transform.Find("Progress Text").GetComponent<Text>().text);
 
 			SlotMachine machine = Spin(lm, 2);
-			Assert.Equal(50, PlayerManager.coins);
+			Assert.Equal(150, PlayerManager.coins);
 			SlotItem won = Winner(machine);
 			int character = won.GetActualCharacter();
 			Assert.Equal("1", PlayerManager.skinDetails[character][1]);
@@ -73,6 +73,11 @@ namespace Vex.Tests
 			Assert.Equal(-1, CharacterButton.characterSelected);
 			lm.BackButton();
 			Assert.True(RunUntil(() => Host.SceneName == "Main Menu", 4));
+
+			// The exited machine is gone: the next visit's pack spins a machine of its own
+			lm = OpenShop();
+			Assert.Same(Spin(lm, 1).gameObject, Assert.Single(SlotMachine.allSlots));
+			Assert.Equal(50, PlayerManager.coins);
 		}
 
 		[Fact]

@@ -30,12 +30,12 @@ namespace Vex.Tests
 		{
 			GameServices services = NPBinding.GameServices;
 			for (int i = 0; i < 10; i++) services.Record("marathon0", "Runner " + i, 9000 + i * 100);
-			services.Record("marathon0", "You", 9550);
+			services.Record("marathon0", "You", 9549);
 			StatisticsWindow stats = OpenStatistics();
 			Assert.True(services.LocalUser.IsAuthenticated);
 			Assert.Equal(2, stats.currentPanel);
 			Assert.Equal("You", stats.username.text);
-			Assert.Equal("01:35:50", stats.leaderboardTiles[0].transform.Find("Time").GetComponent<Text>().text);
+			Assert.Equal("01:35:49", stats.leaderboardTiles[0].transform.Find("Time").GetComponent<Text>().text);
 			Assert.Equal("World: #7", stats.leaderboardTiles[0].transform.Find("Place").GetComponent<Text>().text);
 			Assert.Equal("Unplaced", stats.leaderboardTiles[1].transform.Find("Place").GetComponent<Text>().text);
 
@@ -43,6 +43,7 @@ namespace Vex.Tests
 			Assert.Equal(3, stats.currentPanel);
 			Assert.Equal(Enumerable.Range(1, 8).Select(r => r.ToString()), stats.scores.Take(8).Select(s => s.rank.text));
 			Assert.Equal(stats.scores[6].playerNameColour, stats.scores[6].username.color);
+			Assert.Equal("01:35:49", stats.scores[6].time.text);
 			Assert.Equal(Color.white, stats.scores[5].username.color);
 			Assert.False(stats.scores[8].gameObject.activeSelf);
 
@@ -80,6 +81,8 @@ namespace Vex.Tests
 			Assert.True(button.transform.GetChild(1).gameObject.activeSelf);
 
 			LevelManager.instance.LogInToFacebookBasic();
+			Assert.False(FB.IsLoggedIn);
+			Host.Step();
 			Assert.True(FB.IsLoggedIn);
 			Assert.Contains("public_profile", AccessToken.CurrentAccessToken.Permissions);
 			Assert.Equal(250, PlayerManager.coins);
@@ -92,12 +95,26 @@ namespace Vex.Tests
 			Assert.False(FB.IsLoggedIn);
 			Assert.True(button.transform.GetChild(0).gameObject.activeSelf);
 			LevelManager.instance.LogInToFacebookBasic();
+			Host.Step();
+			Assert.True(FB.IsLoggedIn);
 			Assert.Equal(250, PlayerManager.coins);
 
-			GameObject marathonWindow = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Marathon Window"), button.transform.parent);
-			marathonWindow.GetComponent<GiftFoundWindow>().ShareToFacebook();
-			Assert.False(marathonWindow.transform.Find("Facebook Share").gameObject.activeSelf);
-			Assert.Contains(FB.SharedLinks, l => l.Contains("vex-mobile"));
+			// The last stage of act 0's marathon finished: its window shares the time
+			LevelManager.marathonMode = true;
+			LevelManager.marathonStagesComplete = 3;
+			Stage1.Register("Stage3");
+			Host.LoadScene("Stage3");
+			Assert.True(RunUntil(() => LevelManager.instance.player != null && !LevelManager.gamePaused && !LevelManager.instance.playerDead, 6));
+			Host.PressKey(KeyCode.Space);
+			GiftFoundWindow window = null;
+			Assert.True(RunUntil(() => (window = GameObject.Find("Marathon Window(Clone)")?.GetComponent<GiftFoundWindow>()) != null, 4));
+			Host.Step();
+			window.ShareToFacebook();
+			Assert.False(window.transform.Find("Facebook Share").gameObject.activeSelf);
+			var share = Assert.Single(FB.Shares);
+			Assert.Equal("I just got " + window.time.text + " on a Vex marathon!", share.name);
+			Assert.StartsWith("00:00:", window.time.text);
+			Assert.Contains("vex-mobile", share.link.ToString());
 		}
 	}
 }

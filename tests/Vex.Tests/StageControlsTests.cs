@@ -50,6 +50,7 @@ namespace Vex.Tests
 			Assert.True(RunUntil(() => lm.deaths == 7, 30));
 			Assert.NotNull(GameObject.Find("Skip Pop Up"));
 			Assert.True(LevelManager.gamePaused);
+			Host.Run(2.5f); // read while dead: the death particles have finished
 
 			lm.player.GotoNextCheckpoint();
 			Assert.Equal(0, PlayerManager.badges);

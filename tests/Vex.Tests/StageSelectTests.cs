@@ -43,6 +43,12 @@ namespace Vex.Tests
 			Assert.True(Act(2).stageLocked);
 			Assert.Equal("locked", State(Act(2)));
 
+			PlayerManager.helpSeen[0] = 0;
+			Act(1).OpenStages();
+			Host.Step();
+			GameObject.Find("Help Window").GetComponent<GiftFoundWindow>().CloseWindow();
+			Assert.True(RunUntil(() => GameObject.Find("Help Window") == null, 1.5f));
+			Assert.Equal(1, PlayerManager.badges);
 			Act(1).OpenStages();
 			Assert.Equal(0, PlayerManager.badges);
 			Assert.True(PlayerManager.actsPurchased[1]);

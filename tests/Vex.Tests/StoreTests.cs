@@ -46,7 +46,7 @@ namespace Vex.Tests
 			iap.BuyProduct("Remove Ads");
 			Assert.Equal(1, PlayerManager.adFree);
 			Assert.False(iap.adFreeButton.activeSelf);
-			Assert.Equal((100, 1), (PlayerPrefs.GetInt("badges"), PlayerPrefs.GetInt("adFree")));
+			Assert.Equal((100, 1, 1), (PlayerPrefs.GetInt("badges"), PlayerPrefs.GetInt("adFree"), PlayerPrefs.GetInt("legendaryPacks")));
 		}
 
 		[Fact]

@@ -244,7 +244,7 @@ public class StatisticsWindow : MonoBehaviour {
 
             int minutes = Mathf.FloorToInt(val / 60F);
             int seconds = Mathf.FloorToInt(Mathf.FloorToInt(val) % 60);
-            int milliSeconds = Mathf.FloorToInt((val % 1) * 100);
+            int milliSeconds = Mathf.RoundToInt((val % 1) * 100);
 
             string timeOut = minutes.ToString().PadLeft(2, '0') + ":" + seconds.ToString().PadLeft(2, '0') + ":" + milliSeconds.ToString().PadLeft(2, '0');
 
@@ -335,7 +335,7 @@ public class StatisticsWindow : MonoBehaviour {
 
                             int minutes = Mathf.FloorToInt(val / 60F);
                             int seconds = Mathf.FloorToInt(Mathf.FloorToInt(val) % 60);
-                            int milliSeconds = Mathf.FloorToInt((val % 1) * 100);
+                            int milliSeconds = Mathf.RoundToInt((val % 1) * 100);
 
                             string timeOut = minutes.ToString().PadLeft(2, '0') + ":" + seconds.ToString().PadLeft(2, '0') + ":" + milliSeconds.ToString().PadLeft(2, '0');
 
