@@ -96,11 +96,8 @@ namespace Vex.Tests
 			Assert.False(LevelManager.marathonMode);
 		}
 
-		[Theory]
-		[InlineData(3, 1, 100)]
-		[InlineData(11, 1, 500)]
-		[InlineData(35, 6, 1)]
-		public void TheMarathonPrizeFollowsTheMarathon(int lastStage, int prize, int amount)
+		/// <summary>A marathon with three stages done: its last stage is loaded and finished, and its Marathon Window shows.</summary>
+		internal static GiftFoundWindow FinishLastStage(int lastStage)
 		{
 			LevelManager.marathonMode = true;
 			LevelManager.marathonStagesComplete = 3;
@@ -112,6 +109,16 @@ namespace Vex.Tests
 			GiftFoundWindow window = null;
 			Assert.True(RunUntil(() => (window = GameObject.Find("Marathon Window(Clone)")?.GetComponent<GiftFoundWindow>()) != null, 4));
 			Host.Step();
+			return window;
+		}
+
+		[Theory]
+		[InlineData(3, 1, 100)]
+		[InlineData(11, 1, 500)]
+		[InlineData(35, 6, 1)]
+		public void TheMarathonPrizeFollowsTheMarathon(int lastStage, int prize, int amount)
+		{
+			GiftFoundWindow window = FinishLastStage(lastStage);
 			Assert.Equal((prize, amount), (window.prize.prize, window.prize.amount));
 			Assert.True(PlayerManager.marathonsDone[(lastStage - 3) / 4]);
 		}

@@ -100,15 +100,7 @@ namespace Vex.Tests
 			Assert.Equal(250, PlayerManager.coins);
 
 			// The last stage of act 0's marathon finished: its window shares the time
-			LevelManager.marathonMode = true;
-			LevelManager.marathonStagesComplete = 3;
-			Stage1.Register("Stage3");
-			Host.LoadScene("Stage3");
-			Assert.True(RunUntil(() => LevelManager.instance.player != null && !LevelManager.gamePaused && !LevelManager.instance.playerDead, 6));
-			Host.PressKey(KeyCode.Space);
-			GiftFoundWindow window = null;
-			Assert.True(RunUntil(() => (window = GameObject.Find("Marathon Window(Clone)")?.GetComponent<GiftFoundWindow>()) != null, 4));
-			Host.Step();
+			GiftFoundWindow window = MarathonTests.FinishLastStage(3);
 			window.ShareToFacebook();
 			Assert.False(window.transform.Find("Facebook Share").gameObject.activeSelf);
 			var share = Assert.Single(FB.Shares);
