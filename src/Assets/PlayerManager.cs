@@ -289,7 +289,7 @@ public class PlayerManager : MonoBehaviour {
 		quests.Add (20, new DailyQuest ("Champion", "Complete Stage 22 with no deaths", 1, c, 400, 3, 22, true, 1));
 		quests.Add (21, new DailyQuest ("Top Echelon", "Complete Stage 27 with no deaths", 1, c, 450, 4, 27, true, 1));
 		quests.Add (22, new DailyQuest ("One Final Effort", "Complete Stage 32 with no deaths", 1, c, 500, 5, 32, true, 1));
-		quests.Add (23, new DailyQuest ("Into the Dark", "Complete Stage 34 with no deaths", 1, c, 500, 7, 32, true, 1));
+		quests.Add (23, new DailyQuest ("Into the Dark", "Complete Stage 34 with no deaths", 1, c, 500, 7, 34, true, 1));
 
 		quests.Add (24, new DailyQuest ("Victory is a Bonus", "Complete the Bonus Stage", 1, c, 1000, 5, 4, true, 0));
 		quests.Add (25, new DailyQuest ("Impossible", "Complete The Vexation", 1, c, 2500, 10, 36, true, 0));

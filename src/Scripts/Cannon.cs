@@ -42,7 +42,7 @@ public class Cannon : MonoBehaviour
 						} else {
 								ps.emissionRate = Random.Range (20, 40);
 								targetRotation = actualRotation + Random.Range (-3, 3);
-								transform.eulerAngles = new Vector3 (0, 0, transform.eulerAngles.z + ((targetRotation - transform.eulerAngles.z) * 0.25f));
+								transform.eulerAngles = new Vector3 (0, 0, transform.eulerAngles.z + (Mathf.DeltaAngle (transform.eulerAngles.z, targetRotation) * 0.25f));
 						}
 				} else if (angleMoved > 0) {
 						transform.eulerAngles = new Vector3 (0, 0, transform.eulerAngles.z - (360 * Time.fixedDeltaTime));

@@ -49,8 +49,9 @@ public class Checkpoint : MonoBehaviour
 				} else {
 					if (LevelManager.instance.deaths >= 5) {
 						transform.FindChild ("Text").GetComponent<SpriteRenderer> ().sprite = randomSprites [0];
+					} else {
+						transform.FindChild ("Text").GetComponent<SpriteRenderer> ().sprite = randomSprites [Random.Range (0, 4)];
 					}
-					transform.FindChild ("Text").GetComponent<SpriteRenderer> ().sprite = randomSprites [Random.Range (0, 4)];
 				}
 			}
 		}

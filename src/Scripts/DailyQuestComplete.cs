@@ -46,7 +46,7 @@ public class DailyQuestComplete : MonoBehaviour
 
 		public void CreateConfetti ()
 		{
-				GameObject newConfetti = Instantiate (confetti, new Vector3 (Camera.main.transform.position.x, Camera.main.transform.position.y + 4.8f, 0), new Quaternion ()) as GameObject;
+				GameObject newConfetti = Instantiate (confetti, new Vector3 (Camera.main.transform.position.x, Camera.main.transform.position.y, 0), new Quaternion ()) as GameObject;
 				if (GameObject.Find ("GUI+ Camera") != null) {
 						newConfetti.transform.position = GameObject.Find ("GUI+ Camera").transform.position;
 				}
@@ -66,7 +66,7 @@ public class DailyQuestComplete : MonoBehaviour
 				if (quest.prize == "b") {
 						claimedParticles = Instantiate (badgeParticles) as GameObject;
 				} else {
-						claimedParticles = Instantiate (confetti) as GameObject;
+						claimedParticles = Instantiate (coinParticles) as GameObject;
 				}
 				claimedParticles.transform.position = GameObject.Find ("Main Camera").transform.position;
 				claimedParticles.transform.position = new Vector2 (claimedParticles.transform.position.x, claimedParticles.transform.position.y + 5.0f);

@@ -1,6 +1,7 @@
 // Stand-in for the admob Unity plugin (namespace admob): interstitial and rewarded-video ads.
 // A load fills at once; showing an ad raises the events a real one raises (a rewarded video
-// starts when shown, and rewards and closes once it has played, on a later frame). A plain
+// starts when shown, and rewards and closes once it has played, on a later frame, unless the
+// viewer closes it early: then it closes with no reward). A plain
 // stand-in written for this project, not Google's SDK: no ad network is reached and nothing is shown.
 using System.Collections.Generic;
 
@@ -22,7 +23,7 @@ namespace admob
 		public static void ResetStandIn() => instance = null;
 
 		public event AdmobEventHandler interstitialEventHandler, rewardedVideoEventHandler;
-		bool interstitialLoaded, rewardedLoaded;
+		bool interstitialLoaded, rewardedLoaded, videoPlaying;
 		public string interstitialUnit, bannerUnit;
 		const float VideoSeconds = 1;
 		public readonly List<string> Shown = new List<string>();
@@ -49,11 +50,22 @@ namespace admob
 			rewardedLoaded = false;
 			Shown.Add("rewarded");
 			rewardedVideoEventHandler?.Invoke(AdmobEvent.onRewardedVideoStarted, "");
+			videoPlaying = true;
 			UnityEngine.World.AnswerLater(VideoSeconds, () =>
 			{
+				if (!videoPlaying) return;
+				videoPlaying = false;
 				rewardedVideoEventHandler?.Invoke(AdmobEvent.onRewarded, "");
 				rewardedVideoEventHandler?.Invoke(AdmobEvent.onAdClosed, "");
 			});
+		}
+
+		// The viewer closes a playing video before its end: it closes with no reward (a user's act, which tests perform).
+		internal void CloseVideoEarly()
+		{
+			if (!videoPlaying) return;
+			videoPlaying = false;
+			rewardedVideoEventHandler?.Invoke(AdmobEvent.onAdClosed, "");
 		}
 
 		public void removeBanner(string name) => RemovedBanners.Add(name);

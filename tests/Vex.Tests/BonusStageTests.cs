@@ -13,6 +13,7 @@ namespace Vex.Tests
 			{
 				Stage1.Block(stage, "Block", -6, 60);
 				Stage1.Checkpoint(stage, "Start Checkpoint", 1, 0);
+				Stage1.Coin(stage, 5, 0.6f);
 				Stage1.Spike(stage, spikeX);
 				GameObject portal = Stage1.Obj("Portal", stage, 40, 1, typeof(SpriteRenderer), typeof(Animator), typeof(Portal));
 				Stage1.Box(portal, 1, 2);
@@ -57,9 +58,12 @@ namespace Vex.Tests
 			Assert.Equal(2, PlayerManager.bonusLevelStars[1]);
 			Assert.InRange(PlayerManager.bonusLevelPercent[1], 75, 80);
 
+			int banked = PlayerManager.coins;
 			lm = StartBonus("The Vexation", 90);
+			Assert.True(RunUntil(() => lm.coins == 1, 1));
 			Host.PressKey(KeyCode.Space);
 			Assert.True(RunUntil(() => PlayerManager.bonusLevelPercent[1] == 100, 3));
+			Assert.Equal(banked + 1, PlayerManager.coins);
 			Assert.Equal(3, PlayerManager.bonusLevelStars[1]);
 			Assert.Equal(3, lm.livesRemaining);
 			Assert.Equal("Great job!", lm.completeWindow.transform.Find("Name").GetComponent<UnityEngine.UI.Text>().text);

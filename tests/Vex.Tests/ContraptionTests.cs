@@ -175,13 +175,14 @@ namespace Vex.Tests
 			Assert.False(gun.active);
 		}
 
-		[Fact]
-		public void ACannonTakesThePlayerIn_SwingsBetweenItsAngles_AndFiresHim()
+		// A cannon on the course at x = 6 with the given speed; the player runs into it, and its angles over 150 frames are measured
+		static Cannon CannonSwing(float speed, out float min, out float max)
 		{
 			Cannon cannon = null;
-			LevelManager lm = Course(stage =>
+			Course(stage =>
 			{
 				cannon = Item(stage, "Cannon", 6, 1, 0.6f, 1.5f, typeof(Cannon), typeof(Animator)).GetComponent<Cannon>();
+				cannon.speed = speed;
 				cannon.cameraOffset = new Vector2(-3, 1);
 				cannon.ps = Stage1.Obj("Smoke", cannon.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
 				cannon.firePS = new[] { Stage1.Obj("Blast", cannon.transform, 0, 0, typeof(ParticleSystem)).GetComponent<ParticleSystem>() };
@@ -189,13 +190,28 @@ namespace Vex.Tests
 			Assert.True(RunUntil(() => P.currentState == Player.State.Cannon, 2));
 			Assert.Same(cannon.transform, P.transform.parent);
 			Assert.True(cannon.active);
-			float min = 360, max = -360;
+			min = 360; max = -360;
 			for (int i = 0; i < 150; i++)
 			{
 				Host.Step();
 				float z = cannon.transform.eulerAngles.z > 180 ? cannon.transform.eulerAngles.z - 360 : cannon.transform.eulerAngles.z;
 				min = Math.Min(min, z); max = Math.Max(max, z);
 			}
+			return cannon;
+		}
+
+		[Fact]
+		public void ACannonWithNoSpeedWobblesAFewDegreesAboutItsRest()
+		{
+			CannonSwing(0, out float min, out float max);
+			Assert.InRange(min, -3, 0);
+			Assert.InRange(max, 0, 3);
+		}
+
+		[Fact]
+		public void ACannonTakesThePlayerIn_SwingsBetweenItsAngles_AndFiresHim()
+		{
+			Cannon cannon = CannonSwing(90, out float min, out float max);
 			Assert.InRange(min, -48, -44);
 			Assert.InRange(max, 44, 48);
 			Assert.InRange(Camera.main.transform.position.x, 2.5f, 3.5f); // leads to the left of the cannon

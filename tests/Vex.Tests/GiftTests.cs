@@ -85,6 +85,22 @@ namespace Vex.Tests
 			Assert.Null(GameObject.Find("Ad Loading"));
 		}
 
+		[Fact]
+		public void ClosingTheVideoBeforeItsRewardGrantsNothingAndLeavesTheGiftToClaim()
+		{
+			LevelManager lm = GiftStage(3);
+			GiftFoundWindow gift = TakeTheGift(lm);
+			gift.ClaimRewardDouble();
+			Assert.True(RunUntil(() => AudioManager.instance.mute, 0.5f));
+			Host.Run(0.5f);
+			admob.Admob.Instance().CloseVideoEarly();
+			Host.Run(2);
+			Assert.Equal(0, PlayerManager.rarePacks);
+			Assert.False(AudioManager.instance.mute);
+			gift.ClaimReward();
+			Assert.Equal(1, PlayerManager.rarePacks);
+		}
+
 		[Theory]
 		[InlineData(0, "coins", 100)]
 		[InlineData(2, "uncommonPacks", 1)]

@@ -37,7 +37,7 @@ namespace Vex.Tests
 			for (int stage = 4; stage < 8; stage++)
 			{
 				Assert.True(InStage(stage));
-				Host.Run(0.5f);
+				Assert.True(RunUntil(() => LevelManager.instance.coins > 0, 1));
 				Host.PressKey(KeyCode.Space);
 				Host.Step();
 			}
@@ -55,6 +55,9 @@ namespace Vex.Tests
 			Assert.Equal("Marathon Success", window.transform.Find("Title").GetComponent<Text>().text);
 			Assert.Equal((3, 1), (window.prize.prize, window.prize.amount));
 			Assert.True(PlayerManager.marathonsDone[1]);
+			Assert.True(LevelManager.marathonCoins > 0);
+			// The stages' coins are banked once, beside the coins of the quests met (four games, Stage 8 with no deaths)
+			Assert.Equal(LevelManager.marathonCoins + PlayerManager.quests[0].prizeAmount + PlayerManager.quests[3].prizeAmount, PlayerManager.coins);
 			float time = LevelManager.GetMarathonTime();
 			Assert.InRange(time, 2, 4);
 			Leaderboard board = NPBinding.GameServices.CreateLeaderboardWithGlobalID("marathon1");
@@ -73,6 +76,7 @@ namespace Vex.Tests
 		{
 			OpenStageSelect().OpenWindow();
 			Assert.True(InStage(4));
+			Assert.True(RunUntil(() => LevelManager.instance.coins > 0, 1));
 			Host.PressKey(KeyCode.Space);
 			Assert.True(InStage(5));
 			GiftFoundWindow window = null;

@@ -186,6 +186,7 @@ public class OptionButton : MonoBehaviour {
 						Debug.Log ("Local user is signed out successfully!");
 						optionTitle.text = "Not logged into Google Play";
 						active = false;
+						SetUnactivatedColours ();
 					}else{
 						Debug.Log ("Request to signout local user failed.");
 						Debug.Log (string.Format ("Error= {0}.",  	_error.GetPrintableString()));

@@ -266,7 +266,7 @@ public class Player : MonoBehaviour
     }
 
 	private void RandomSkin() {
-        PlayerManager.skin = Random.Range(0, PlayerManager.skinsUnlocked.Length - 1);
+        PlayerManager.skin = Random.Range(0, PlayerManager.skinsUnlocked.Length);
         SetSkin();
 	}
 
@@ -2599,7 +2599,8 @@ public class Player : MonoBehaviour
                             {
                                 t.GetComponent<SpriteRenderer>().sprite = deathLines[Random.Range(0, 7)];
                             }
-                            t.GetComponent<SpriteRenderer>().sprite = deathLines[Random.Range(0, deathLines.Length - 1)];
+                            else
+                                t.GetComponent<SpriteRenderer>().sprite = deathLines[Random.Range(0, deathLines.Length)];
                         }
                     }
                 }
@@ -2992,6 +2993,7 @@ public class Player : MonoBehaviour
         if (allSprites.Length == 0)
         {
             Destroy(this.gameObject);
+            return;
         }
         for (int j = 0; j < playerSpriteRenderers.Length; j++)
         {

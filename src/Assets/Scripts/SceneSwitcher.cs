@@ -42,6 +42,7 @@ public class SceneSwitcher : MonoBehaviour
         {
             adLastSeen = DateTime.Now;
             EndLoad();
+            CancelInvoke("TryShowAd");
 
             if (AudioManager.instance != null)
             {
@@ -190,6 +191,7 @@ public class SceneSwitcher : MonoBehaviour
             Admob.Instance().loadInterstitial();
             InvokeRepeating("TryShowAd", 0, 0.05f);
             adLoading = true;
+            currentTime = 0;
         }
         Debug.Log("Ad loading");
     }

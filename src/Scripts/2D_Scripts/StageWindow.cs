@@ -34,6 +34,10 @@ public class StageWindow : MonoBehaviour {
         } else {
             bool act = true; 
 
+            if (!title.GetComponent<Text>()) {
+                return;
+            }
+
             if (title.GetComponent<Text>().text.Substring(0, 3) == "Act") {
                 act = false;
             } else if (title.GetComponent<Text>().text.Substring(0, 5) != "Stage") {
@@ -57,7 +61,7 @@ public class StageWindow : MonoBehaviour {
             }
         }
 
-		if (!LevelManager.instance.onMenu) {
+		if (!LevelManager.instance.onMenu && !GameObject.Find("Star3").transform.FindChild("No deaths multiplier")) {
 
             GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 10f);
 
@@ -127,7 +131,7 @@ public class StageWindow : MonoBehaviour {
             transform.FindChild("Ticks").gameObject.SetActive(false);
         }
 
-        if (newFont != null) {
+        if (newFont != null && title.GetComponent<Text>()) {
             title.GetComponent<Text>().font = newFont;
             title.GetComponent<Text>().fontSize = 36;
         }

@@ -220,7 +220,7 @@ public class GiftFoundWindow : MonoBehaviour {
 			AudioManager.instance.backgroundTrack.volume = 1;
 			AudioManager.instance.mute = false;
 			Destroy(adLoading);
-			rewarded = false;
+			rewardWaiting = rewarded = false;
 			adClosed = false;
 
 			FB.LogAppEvent("ClaimRewardDouble_Closed");
@@ -358,6 +358,8 @@ public class GiftFoundWindow : MonoBehaviour {
 		LevelManager.instance.GotoSceneInstant("Stage Select");
 		
 		AudioManager.instance.Play("Menu Back", 0.75f);
+
+		admob.Admob.Instance().rewardedVideoEventHandler -= onRewardedVideoEvent;
 	}
 
 	public void RestartGame()
@@ -365,6 +367,8 @@ public class GiftFoundWindow : MonoBehaviour {
 		LevelManager.instance.ReloadScene();
 
 		SceneSwitcher.reloadingMarathon = true;
+
+		admob.Admob.Instance().rewardedVideoEventHandler -= onRewardedVideoEvent;
 	}
 
 	public void DisplayReward(int Reward = 0, bool DailyBonus = false) 

@@ -47,7 +47,8 @@ public class NoDeathsMultiplier : MonoBehaviour {
 			GameObject.Find ("Currency Panel").GetComponent<CurrencyPanel> ().IncreasePanel ();
 			PlayerManager.helpSeen [4] = 1;
 
-			tapToWin.GetComponent<Animator> ().Play ("Small_Help_Window_Exit");
+			if (tapToWin.activeInHierarchy)
+				tapToWin.GetComponent<Animator> ().Play ("Small_Help_Window_Exit");
 		}
 	}
 

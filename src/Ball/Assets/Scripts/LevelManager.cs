@@ -2145,7 +2145,7 @@ public class LevelManager : MonoBehaviour
             if(livesRemaining <= 0)
             {
                 marathonCoins += coins;
-                PlayerManager.coins += marathonCoins;
+                PlayerManager.coins += coins; //Earlier stages banked theirs on completion
                 PlayerManager.SaveGame();
                 
                 GameObject endPrefab = Resources.Load("Prefabs/Marathon Window") as GameObject;
@@ -2166,7 +2166,6 @@ public class LevelManager : MonoBehaviour
                 if(marathonStagesComplete >= 4)
                 {
                     marathonCoins += coins;
-                    PlayerManager.coins += marathonCoins;
                     PlayerManager.SaveGame();
                     
                     GameObject endPrefab = Resources.Load("Prefabs/Marathon Window") as GameObject;
@@ -2243,7 +2242,8 @@ public class LevelManager : MonoBehaviour
         PlayerManager.TotalStars();
         
         
-		PlayerManager.coins += coins;
+		if(livesRemaining <= 0) //A finished stage banked its coins on completion
+			PlayerManager.coins += coins;
 		PlayerManager.SaveGame();
 
 
