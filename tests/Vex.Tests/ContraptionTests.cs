@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Vex.Tests
 {
-	// J4: each contraption in a small course built the host's way, met by the player, and reset on respawn.
+	// Each contraption in a small course built the host's way, met by the player, and reset on respawn.
 	public class ContraptionTests : GameTest
 	{
 		static GameObject Item(Transform stage, string name, float x, float y, float w, float h, params Type[] components)
