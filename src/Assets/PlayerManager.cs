@@ -802,8 +802,7 @@ public class PlayerManager : MonoBehaviour {
 
 	}
 	public static int GetUnopenedPacks(){
-		int p = commonPacks + uncommonPacks + rarePacks + ultraRarePacks + legendaryPacks;
-		return p;
+		return commonPacks + uncommonPacks + rarePacks + ultraRarePacks + legendaryPacks;
 	}
 	public static int GetUnfinishedQuests(){
 		int unfinished = 0;

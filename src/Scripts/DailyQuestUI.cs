@@ -32,10 +32,10 @@ public class DailyQuestUI : MonoBehaviour
 
 		void GetQuest ()
 		{
-				int tempVar;
-				int.TryParse(gameObject.name.Substring(6, 1), out tempVar);
-				questID = PlayerManager.dailyQuests[tempVar];
-				Debug.Log(tempVar);
+				int questIndex;
+				int.TryParse(gameObject.name.Substring(6, 1), out questIndex);
+				questID = PlayerManager.dailyQuests[questIndex];
+				Debug.Log(questIndex);
 				quest = PlayerManager.quests [questID];
 				title.text = quest.name;
 				desc.text = quest.desc;
@@ -71,8 +71,8 @@ public class DailyQuestUI : MonoBehaviour
 								float progressPercent = quest.dailyProgress / quest.required;
 								progressBar.fillAmount = progressPercent;
 
-								int prgntg = Mathf.RoundToInt (progressPercent * 100);
-								progressText.text = quest.dailyProgress.ToString () + "/" + quest.required.ToString () + " (" + prgntg + "%)";
+								int percentage = Mathf.RoundToInt (progressPercent * 100);
+								progressText.text = quest.dailyProgress.ToString () + "/" + quest.required.ToString () + " (" + percentage + "%)";
 						}
 				}
 		}

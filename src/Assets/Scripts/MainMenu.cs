@@ -50,7 +50,7 @@ public class MainMenu : MonoBehaviour {
 					
 				Vector2 targetRes = new Vector2 (568f, 320f);
 
-				Vector2 baseRes = new Vector2(Screen.currentResolution.width, (float)Screen.currentResolution.height);
+				Vector2 baseRes = new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
 				Vector2 ratio = new Vector2(targetRes.x / baseRes.x, targetRes.y / baseRes.y);
 
 				rt.anchoredPosition = new Vector2 (rt.anchoredPosition.x - (dif * ratio.x), rt.anchoredPosition.y);

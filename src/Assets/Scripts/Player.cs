@@ -179,15 +179,15 @@ public class Player : MonoBehaviour
     private void SetPositionToGround()
     {
         Debug.DrawRay(transform.position, Vector3.down, Color.green);
-        RaycastHit2D o = Physics2D.Raycast(transform.position, Vector2.down, 3, raycastLayer);
+        RaycastHit2D hit = Physics2D.Raycast(transform.position, Vector2.down, 3, raycastLayer);
 
-        if (o.collider != null)
+        if (hit.collider != null)
         {
             Debug.Log("Set to ground");
             Debug.Log("Position: " + transform.localPosition);
             Debug.Log("Checkpoint: " + checkPoint);
 
-            transform.position = new Vector2(o.point.x, o.point.y + (height * 0.9f));
+            transform.position = new Vector2(hit.point.x, hit.point.y + (height * 0.9f));
             currentState = State.Running;
             ani.Play("Player_Run", 0, 0);
 
@@ -202,33 +202,33 @@ public class Player : MonoBehaviour
 
         if (Application.loadedLevelName != "Bonus Stage I" && Application.loadedLevelName != "The Vexation" && !LevelManager.instance.cutscene && !LevelManager.marathonMode)
         {
-            GameObject se = Resources.Load<GameObject>("Stage Text");
-            GameObject l = Instantiate(se, new Vector3(transform.position.x, 2.2f, 0), transform.rotation);
-            Sprite[] st;
+            GameObject stageTextPrefab = Resources.Load<GameObject>("Stage Text");
+            GameObject stageText = Instantiate(stageTextPrefab, new Vector3(transform.position.x, 2.2f, 0), transform.rotation);
+            Sprite[] stageTexts;
 
             int stageIndex = int.Parse(Application.loadedLevelName.Substring(5, Application.loadedLevelName.Length - 5));
             if (stageIndex < 8)
             {
-                st = Resources.LoadAll<Sprite>("Stage Texts1-8");
+                stageTexts = Resources.LoadAll<Sprite>("Stage Texts1-8");
             }
             else if (stageIndex < 16)
             {
-                st = Resources.LoadAll<Sprite>("Stage Texts9-16");
+                stageTexts = Resources.LoadAll<Sprite>("Stage Texts9-16");
             }
             else if (stageIndex < 24)
             {
-                st = Resources.LoadAll<Sprite>("Stage Texts17-24");
+                stageTexts = Resources.LoadAll<Sprite>("Stage Texts17-24");
             }
             else if (stageIndex < 32)
             {
-                st = Resources.LoadAll<Sprite>("Stage Texts25-32");
+                stageTexts = Resources.LoadAll<Sprite>("Stage Texts25-32");
             }
             else
             {
-                st = Resources.LoadAll<Sprite>("Stage Texts33-36");
+                stageTexts = Resources.LoadAll<Sprite>("Stage Texts33-36");
             }
 
-            l.GetComponent<SpriteRenderer>().sprite = st[stageIndex % 8];
+            stageText.GetComponent<SpriteRenderer>().sprite = stageTexts[stageIndex % 8];
         }
         if (!LevelManager.instance.cutscene && LevelManager.marathonMode && LevelManager.marathonStagesComplete == 0)
         {
@@ -236,7 +236,7 @@ public class Player : MonoBehaviour
             ani.Play("Player_Prepare", 0, 0);
 
             GameObject p = Resources.Load("Prefabs/Countdown") as GameObject;
-            countdown = (GameObject)Instantiate(p, GameObject.Find("Canvas").transform);
+            countdown = Instantiate(p, GameObject.Find("Canvas").transform);
             LevelManager.instance.transition.GetComponent<RectTransform>().SetAsLastSibling();
 
             Invoke("EndCountdown", 3f);
@@ -250,7 +250,7 @@ public class Player : MonoBehaviour
         else if (!LevelManager.instance.cutscene)
         {
             GameObject spawning = Resources.Load<GameObject>("Spawning Player");
-            GameObject spawningBard = Instantiate(spawning, transform.position, transform.rotation);
+            Instantiate(spawning, transform.position, transform.rotation);
             LevelManager.gamePaused = true;
             this.gameObject.SetActive(false);
 
@@ -283,15 +283,13 @@ public class Player : MonoBehaviour
         {
             Destroy(deathParticles);
         }
-        GameObject j = Instantiate(Resources.Load("Death")) as GameObject;
-        deathParticles = (GameObject)j;
+        deathParticles = Instantiate(Resources.Load("Death")) as GameObject;
 
         if (coinParticles != null)
         {
             Destroy(coinParticles);
         }
-        GameObject k = Instantiate(Resources.Load("Coins Pickup")) as GameObject;
-        coinParticles = (GameObject)k;
+        coinParticles = Instantiate(Resources.Load("Coins Pickup")) as GameObject;
 
         firedParticlesEmission = firedParticles.emission;
         smokeParticlesEmission = firedParticles.transform.GetChild(0).GetComponent<ParticleSystem>().emission;
@@ -1791,7 +1789,7 @@ public class Player : MonoBehaviour
     {
         if (GameObject.Find("Gift Found") != null) { return; }
         GameObject g = Resources.Load("Prefabs/Gift Found") as GameObject;
-        GameObject go = (GameObject)Instantiate(g);
+        GameObject go = Instantiate(g);
         go.name = "Gift Found";
         go.GetComponent<RectTransform>().SetParent(GameObject.Find("Canvas").transform, false);
         go.GetComponent<GiftFoundWindow>().DisplayReward(GameObject.Find("Bonus Portal").GetComponent<Portal>().reward, false);
@@ -2481,10 +2479,10 @@ public class Player : MonoBehaviour
 
             //Changes the player's spawnpoint to the checkpoint.
             checkPoint = checkpoint.transform.position;
-            RaycastHit2D o = Physics2D.Raycast(checkPoint, Vector2.down, 3, raycastLayer);
-            if (o.collider != null)
+            RaycastHit2D hit = Physics2D.Raycast(checkPoint, Vector2.down, 3, raycastLayer);
+            if (hit.collider != null)
             {
-                checkPoint = new Vector2(o.point.x, o.point.y + (height * 0.9f));
+                checkPoint = new Vector2(hit.point.x, hit.point.y + (height * 0.9f));
             }
             checkPointDirection = checkpoint.GetComponent<Checkpoint>().direction;
             SetDirection(checkpoint.GetComponent<Checkpoint>().direction);

@@ -504,8 +504,8 @@ public class GiftFoundWindow : MonoBehaviour {
 
 				if(Application.loadedLevelName.Substring(0, 5) == "Stage" && !LevelManager.instance.onMenu)
 				{
-					int leveID = int.Parse(Application.loadedLevelName.Substring(5, Application.loadedLevelName.Length-5));
-					PlayerManager.prizesFound[leveID] = true;
+					int levelID = int.Parse(Application.loadedLevelName.Substring(5, Application.loadedLevelName.Length-5));
+					PlayerManager.prizesFound[levelID] = true;
 				}
 
 				if(!bonus)
@@ -694,8 +694,8 @@ public class GiftFoundWindow : MonoBehaviour {
 
 				if(Application.loadedLevelName.Substring(0, 5) == "Stage" && !LevelManager.instance.onMenu)
 				{
-					int leveID = int.Parse(Application.loadedLevelName.Substring(5, Application.loadedLevelName.Length-5));
-					PlayerManager.prizesFound[leveID] = true;
+					int levelID = int.Parse(Application.loadedLevelName.Substring(5, Application.loadedLevelName.Length-5));
+					PlayerManager.prizesFound[levelID] = true;
 				}
 
 				if(!bonus)

@@ -205,12 +205,12 @@ public class ScrollBackground : MonoBehaviour
 		rect = stage.GetComponent<RectTransform>();
 		Vector2 canvasSize = new Vector2(568, 320);
 		Vector2 resolution = new Vector2(Screen.currentResolution.width, Screen.currentResolution.height);
-		Vector2 cavsResolution = new Vector2(canvasSize.x / resolution.x, canvasSize.y / resolution.y);
+		Vector2 canvasScale = new Vector2(canvasSize.x / resolution.x, canvasSize.y / resolution.y);
 
 		if (useY == true)
-			rect.anchoredPosition = new Vector2(0, rect.anchoredPosition.y - posDiff.y * cavsResolution.y);
+			rect.anchoredPosition = new Vector2(0, rect.anchoredPosition.y - posDiff.y * canvasScale.y);
 		else
-			rect.anchoredPosition = new Vector2(rect.anchoredPosition.x - posDiff.x * cavsResolution.x, rect.anchoredPosition.y - posDiff.y * cavsResolution.y);
+			rect.anchoredPosition = new Vector2(rect.anchoredPosition.x - posDiff.x * canvasScale.x, rect.anchoredPosition.y - posDiff.y * canvasScale.y);
 
 		previousPosition = currentPosition;
 		RestrictAsCanvas();
