@@ -820,7 +820,7 @@ public class PlayerManager : MonoBehaviour {
 				if(skinsUnlocked[i]){ unlocked ++; }
 				continue;
 			}
-			if(int.Parse(skinDetails[i][1]) == Tier && skinsUnlocked[i]){
+			if(int.Parse(skinDetails[i][(int)CharacterInfo.RANK]) == Tier && skinsUnlocked[i]){
 				unlocked ++;
 			}
 		}
@@ -829,7 +829,7 @@ public class PlayerManager : MonoBehaviour {
 	public static int CharactersInTier(int Tier = 0){
 		int unlocked = 0;
 		for(int i = 0; i < skinsUnlocked.Length; i ++){
-			if(int.Parse(skinDetails[i][1]) == Tier){
+			if(int.Parse(skinDetails[i][(int)CharacterInfo.RANK]) == Tier){
 				unlocked ++;
 			}
 		}
@@ -987,7 +987,7 @@ public class PlayerManager : MonoBehaviour {
 	public static int GetKnownPlayersLength(){
 		int unlocked = 0;
 		for(int i = 0; i < skinsUnlocked.Length; i ++){
-			if(int.Parse(skinDetails[i][1]) < 5){
+			if(int.Parse(skinDetails[i][(int)CharacterInfo.RANK]) < 5){
 				unlocked ++;
 				continue;
 			}

@@ -46,9 +46,9 @@ public class ButtonContainer : MonoBehaviour
 	{
 		characters = new List<int> ();
 		for (int i = 0; i < PlayerManager.skinDetails.Count; i++) {
-			if (int.Parse (PlayerManager.skinDetails [i] [1]) == rarity) {
+			if (int.Parse (PlayerManager.skinDetails [i] [(int)CharacterInfo.RANK]) == rarity) {
 				characters.Add (i);
-			} else if (rarity == 4 && int.Parse (PlayerManager.skinDetails [i] [1]) == 5 && PlayerManager.skinsUnlocked [i] == true) {
+			} else if (rarity == 4 && int.Parse (PlayerManager.skinDetails [i] [(int)CharacterInfo.RANK]) == 5 && PlayerManager.skinsUnlocked [i] == true) {
 				characters.Add (i);
 			}
 		}

@@ -8,7 +8,7 @@ namespace Vex.Tests
 	{
 		static LevelManager StartBonus(string name, float spikeX)
 		{
-			PlayerManager.helpSeen[1] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.BONUS] = 1;
 			Stage1.Register(name, stage =>
 			{
 				Stage1.Block(stage, "Block", -6, 60);

@@ -57,7 +57,7 @@ namespace Vex.Tests
 			GameObject.Find("Daily Quest Complete(Clone)").GetComponent<DailyQuestComplete>().ClaimReward();
 			Assert.True(RunUntil(() => lm.completeWindow.activeSelf, 1));
 
-			PlayerManager.helpSeen[2] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.GIFT] = 1;
 			Menus.StageSelect();
 			Host.LoadScene("Stage Select");
 			Host.Step();

@@ -14,7 +14,7 @@ namespace Vex.Tests
 		// The shop with the player's sprites loaded, as after the few seconds the Character Slot takes to load them
 		static LevelManager OpenShop()
 		{
-			PlayerManager.helpSeen[3] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.UNLOCK] = 1;
 			PlayerManager.SaveGame();
 			Menus.Shop();
 			Host.LoadScene("Shop");
@@ -47,7 +47,7 @@ namespace Vex.Tests
 			Assert.Equal(150, PlayerManager.coins);
 			SlotItem won = Winner(machine);
 			int character = won.GetActualCharacter();
-			Assert.Equal("1", PlayerManager.skinDetails[character][1]);
+			Assert.Equal("1", PlayerManager.skinDetails[character][(int)CharacterInfo.RANK]);
 			Assert.True(PlayerManager.skinsUnlocked[character]);
 			Assert.Equal(1, Unlocked(1));
 			Assert.Equal(1, PlayerPrefs.GetInt("skin" + character + "Unlocked"));
@@ -107,7 +107,7 @@ namespace Vex.Tests
 		[Fact]
 		public void ALegendaryPackWithEveryLegendAlreadyUnlockedIsANullWin()
 		{
-			for (int i = 0; i < PlayerManager.skinsUnlocked.Length; i++) if (PlayerManager.skinDetails[i][1] == "4") PlayerManager.skinsUnlocked[i] = true;
+			for (int i = 0; i < PlayerManager.skinsUnlocked.Length; i++) if (PlayerManager.skinDetails[i][(int)CharacterInfo.RANK] == "4") PlayerManager.skinsUnlocked[i] = true;
 			PlayerManager.legendaryPacks = 1;
 			LevelManager lm = OpenShop();
 			SlotMachine machine = Spin(lm, 5);

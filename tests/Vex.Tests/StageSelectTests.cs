@@ -19,7 +19,7 @@ namespace Vex.Tests
 			for (int i = 0; i < 3; i++) PlayerManager.levelStarsGot[i][0] = true;
 			PlayerManager.levelDeaths[1] = 5;
 			PlayerManager.bonusLevelPercent[0] = 40;
-			PlayerManager.helpSeen[0] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.LOCKED] = 1;
 			PlayerManager.badges = badges;
 			PlayerManager.TotalStars();
 			Menus.StageSelect();
@@ -43,7 +43,7 @@ namespace Vex.Tests
 			Assert.True(Act(2).stageLocked);
 			Assert.Equal("locked", State(Act(2)));
 
-			PlayerManager.helpSeen[0] = 0;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.LOCKED] = 0;
 			Act(1).OpenStages();
 			Host.Step();
 			GameObject.Find("Help Window").GetComponent<GiftFoundWindow>().CloseWindow();

@@ -33,7 +33,7 @@ namespace Vex.Tests
 			Assert.True(bonus > 0);
 			Assert.Equal(banked + bonus, PlayerManager.coins);
 			Assert.Equal("+" + bonus, Multiplier.coinValue.text);
-			Assert.Equal(1, PlayerManager.helpSeen[4]);
+			Assert.Equal(1, PlayerManager.helpSeen[(int)HelpMessageEvent.NO_DEATHS]);
 			Multiplier.MultiplierTapped();
 			Assert.Equal(banked + bonus, PlayerManager.coins);
 			Assert.True(RunUntil(() => lm.completeWindow.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Stage Summary Buttons"), 3));
@@ -50,7 +50,7 @@ namespace Vex.Tests
 			int coins = PlayerManager.coins;
 			Multiplier.MultiplierTapped();
 			Assert.Equal(coins, PlayerManager.coins);
-			Assert.Equal(0, PlayerManager.helpSeen[4]);
+			Assert.Equal(0, PlayerManager.helpSeen[(int)HelpMessageEvent.NO_DEATHS]);
 		}
 
 		[Theory]

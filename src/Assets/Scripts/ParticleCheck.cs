@@ -17,7 +17,7 @@ public class ParticleCheck : MonoBehaviour {
 
 			LevelManager.gamePaused = false;
 
-			if(Application.loadedLevelName == "Bonus Stage I" && PlayerManager.helpSeen[1] == 0){
+			if(Application.loadedLevelName == "Bonus Stage I" && PlayerManager.helpSeen[(int)HelpMessageEvent.BONUS] == 0){
 				LevelManager.instance.CallHelp ("bonus");
 				LevelManager.gamePaused = true;
 			}

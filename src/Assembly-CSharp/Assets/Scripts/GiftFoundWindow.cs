@@ -267,12 +267,12 @@ public class GiftFoundWindow : MonoBehaviour {
 		if(Help != "locked")
 			transform.FindChild("Help1").gameObject.SetActive(false);
 		else
-			PlayerManager.helpSeen[0] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.LOCKED] = 1;
 
 		if(Help != "bonus")
 			transform.FindChild("Help2").gameObject.SetActive(false);
 		else
-			PlayerManager.helpSeen[1] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.BONUS] = 1;
 
 		if(Help != "gift")
 		{
@@ -292,7 +292,7 @@ public class GiftFoundWindow : MonoBehaviour {
 			GameObject.Find("Bottom Panel").GetComponent<RectTransform>().SetAsLastSibling();
 			GetComponent<RectTransform>().SetAsLastSibling();
 
-			PlayerManager.helpSeen[2] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.GIFT] = 1;
 
 			if(PlayerManager.adFree == 0)
 				admob.Admob.Instance().removeBanner("defaultBanner");

@@ -31,7 +31,7 @@ public class NoDeathsMultiplier : MonoBehaviour {
 		GetComponent<Animator> ().Play ("No_Deaths_Success", 0, 0f);
 		success = true;
 
-		if (PlayerManager.helpSeen [4] == 0) {
+		if (PlayerManager.helpSeen [(int)HelpMessageEvent.NO_DEATHS] == 0) {
 			tapToWin.SetActive (true);
 			tapToWin.GetComponent<RectTransform> ().SetParent (transform.parent);
 		}
@@ -45,7 +45,7 @@ public class NoDeathsMultiplier : MonoBehaviour {
 			PlayerManager.coins += Mathf.RoundToInt (LevelManager.instance.coins * (multiplier - 1));
 			coinValue.text = "+" + Mathf.RoundToInt(LevelManager.instance.coins * (multiplier - 1));
 			GameObject.Find ("Currency Panel").GetComponent<CurrencyPanel> ().IncreasePanel ();
-			PlayerManager.helpSeen [4] = 1;
+			PlayerManager.helpSeen [(int)HelpMessageEvent.NO_DEATHS] = 1;
 
 			if (tapToWin.activeInHierarchy)
 				tapToWin.GetComponent<Animator> ().Play ("Small_Help_Window_Exit");

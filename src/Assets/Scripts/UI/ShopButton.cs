@@ -37,7 +37,7 @@ public class ShopButton : MonoBehaviour
                 selectedCircle.GetComponent<RectTransform>().anchoredPosition.y + 0.5f);
 
 			// Swap the color of the circle selector
-			switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[skin][1]), 0, 4))
+			switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[skin][(int)CharacterInfo.RANK]), 0, 4))
 			{
 				// Based on rank
 				case 0:
@@ -63,7 +63,7 @@ public class ShopButton : MonoBehaviour
 		if (unlocked)
 		{
 			// Set the color to unlocked
-			switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[skin][1]), 0, 4))
+			switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[skin][(int)CharacterInfo.RANK]), 0, 4))
 			{
 				case 0:
 					GetComponent<Image>().color = new Color(85/100f, 85/100f, 85/100f, 1);
@@ -124,7 +124,7 @@ public class ShopButton : MonoBehaviour
 		selectedCircle.GetComponent<RectTransform>().anchoredPosition = new Vector2(
                 selectedCircle.GetComponent<RectTransform>().anchoredPosition.x,
                 selectedCircle.GetComponent<RectTransform>().anchoredPosition.y + 0.5f);
-		switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[skin][1]), 0, 4))
+		switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[skin][(int)CharacterInfo.RANK]), 0, 4))
 		{
 			case 0:
 				selectedCircle.GetComponent<Image>().color = new Color(65 / 100f, 65 / 100f, 65 / 100f, 1);
@@ -153,7 +153,7 @@ public class ShopButton : MonoBehaviour
 
 	public static void RefreshSelectedCircle()
     {
-		if (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[PlayerManager.skin][1]), 0, 4) == CharacterButton.characterSelected)
+		if (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[PlayerManager.skin][(int)CharacterInfo.RANK]), 0, 4) == CharacterButton.characterSelected)
 		{
 			selectedCircle.SetActive(true);
 		}

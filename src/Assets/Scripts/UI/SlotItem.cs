@@ -137,8 +137,8 @@ public class SlotItem : MonoBehaviour
 			return;
 		}
 
-		title.text = PlayerManager.skinDetails[possibleWins[characterID]][0];
-		int rank = Mathf.Clamp(int.Parse(PlayerManager.skinDetails[possibleWins[characterID]][1]), 0, 4);
+		title.text = PlayerManager.skinDetails[possibleWins[characterID]][(int)CharacterInfo.NAME];
+		int rank = Mathf.Clamp(int.Parse(PlayerManager.skinDetails[possibleWins[characterID]][(int)CharacterInfo.RANK]), 0, 4);
 		GetComponent<Image>().sprite = rankings[rank];
 		if (PlayerManager.initialLoadDone)
 		{
@@ -155,8 +155,8 @@ public class SlotItem : MonoBehaviour
 		int curID = characterID;
 		characterID = PlayerManager.skin;
 		if(title != null)
-			title.text = PlayerManager.skinDetails[characterID][0];
-		int rank = Mathf.Clamp(int.Parse(PlayerManager.skinDetails[characterID][1]), 0, 4);
+			title.text = PlayerManager.skinDetails[characterID][(int)CharacterInfo.NAME];
+		int rank = Mathf.Clamp(int.Parse(PlayerManager.skinDetails[characterID][(int)CharacterInfo.RANK]), 0, 4);
 		if(GetComponent<Image>() != null)
 			GetComponent<Image>().sprite = rankings[rank];
 		LoadSprites();
@@ -203,7 +203,7 @@ public class SlotItem : MonoBehaviour
 
 	public void SlotWin()
 	{
-		switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[GetActualCharacter()][1]), 0, 4))
+		switch (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[GetActualCharacter()][(int)CharacterInfo.RANK]), 0, 4))
 		{
 			case 0:
 				if(nullWin)
@@ -236,9 +236,9 @@ public class SlotItem : MonoBehaviour
 		possibleWins = new List<int>();
 		for (int i = 0; i < PlayerManager.skinDetails.Count; i++)
 		{
-			if (int.Parse(PlayerManager.skinDetails[i][1]) > 4)
+			if (int.Parse(PlayerManager.skinDetails[i][(int)CharacterInfo.RANK]) > 4)
 				continue;
-			if (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[i][1]), 0, 4) == Rank)
+			if (Mathf.Clamp(int.Parse(PlayerManager.skinDetails[i][(int)CharacterInfo.RANK]), 0, 4) == Rank)
 			{
 				possibleWins.Add(i);
 			}
@@ -308,7 +308,7 @@ public class SlotItem : MonoBehaviour
 			{
 				machine.tappingTutorial.GetComponent<Animator>().Play("Small_Help_Window_Exit");
 			}
-			PlayerManager.helpSeen[3] = 1;
+			PlayerManager.helpSeen[(int)HelpMessageEvent.UNLOCK] = 1;
 			PlayerManager.SaveGame();
 		}
     }

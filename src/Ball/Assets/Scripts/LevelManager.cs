@@ -195,7 +195,7 @@ public class LevelManager : MonoBehaviour
 				GameObject.Find("Shop Notifications").GetComponent<Text>().text = PlayerManager.GetUnopenedPacks().ToString();
 				GameObject.Find("Shop Button").GetComponent<Animator>().Play("Shop Button Bounce");
 
-				if(PlayerManager.helpSeen[2] == 0)
+				if(PlayerManager.helpSeen[(int)HelpMessageEvent.GIFT] == 0)
 				{
 					instance.CallHelp("gift");
 				}

@@ -400,7 +400,7 @@ public class StageButton : MonoBehaviour {
             badgesNeeded.color = new Color(0.5f, 1f, 0.5f, 1f);
         }
 
-        if(PlayerManager.helpSeen[0] == 1 || PlayerManager.TotalMarathons() > 0)
+        if(PlayerManager.helpSeen[(int)HelpMessageEvent.LOCKED] == 1 || PlayerManager.TotalMarathons() > 0)
             transform.Find("Locked").Find("Locked Details").Find("Question Mark").gameObject.SetActive(false);
 
     }
@@ -520,7 +520,7 @@ public class StageButton : MonoBehaviour {
         if (!bonusStage && halfLock)
         {
             //show them to the help first
-            if (PlayerManager.helpSeen[0] == 0)
+            if (PlayerManager.helpSeen[(int)HelpMessageEvent.LOCKED] == 0)
             {
                 LevelManager.instance.CallHelp("locked");
                 transform.Find("Locked").Find("Locked Details").Find("Question Mark").gameObject.SetActive(false);
